@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "LevelHints", menuName = "KrystalQuest/LevelHints", order = 1)]
+public class LevelHints : ScriptableObject
+{
+    public Level Level;
+}

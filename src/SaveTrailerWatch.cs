@@ -1,0 +1,9 @@
+using UnityEngine;
+    
+public class SaveTrailerWatch : MonoBehaviour
+{
+    public void SaveWatch()
+    {
+        GameSaver.Instance.TrailerWatch = 1;
+    }
+}
