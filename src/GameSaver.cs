@@ -309,8 +309,7 @@ public class GameSaver : MonoBehaviour {
         }
         foreach (var item in Collectables.CollectableLevels)
         {
-                // Every level is marked bought, whatever the purchase key holds.
-                item.Level.Bought = true;
+                item.Level.Bought = AllChaptersHasBeenBought;
             if (PlayerPrefs.GetInt(item.Level.ID) == 1)
             {
 				item.Level.Completed = true;

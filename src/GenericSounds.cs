@@ -156,7 +156,7 @@ public class GenericSounds : MonoBehaviour
         }
     }
 
-    public void AddClip(AudioClip clip, bool loop, bool randomPitch)
+    public void AddClip(AudioClip clip, bool loop = false, bool randomPitch = false)
     {
         foreach (AudioListSettings item in AudioClipList)
         {

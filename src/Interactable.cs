@@ -24,11 +24,12 @@ public class Interactable : MonoBehaviour
     protected float PressDuration { get { return Time.time - m_pointerDownTime; } }
     protected float PressDistanceWorld { get { return Vector3.Distance( m_pointerDownWorldPos, m_pointerWorldPos ); } }
 
-    protected void Start()
+    public virtual void Start()
     {
         if(UseSound == true)
         {
-            if (!GetComponent<GenericSounds>())
+            GenericSound = GetComponent<GenericSounds>();
+            if (!GenericSound)
             {
                 GenericSound = gameObject.AddComponent<GenericSounds>();
             }

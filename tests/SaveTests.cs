@@ -1,0 +1,47 @@
+using UnityEngine;
+using Xunit;
+
+public class SaveTests
+{
+    static GameSaver Saver(CollectableData data, PuzzleCollection puzzles) =>
+        World.Add<GameSaver>("GameSaver", s => { s.Collectables = data; s.PuzzlesCollectables = puzzles; });
+
+    [Fact]
+    public void J14_PickedUsedSolvedAndCompletedComeBackAfterARestart()
+    {
+        string save = World.Start();
+        var data = Resources.Load<CollectableData>("Items/CollectableData");
+        var puzzles = Resources.Load<PuzzleCollection>("Items/PuzzleCollection");
+        World.Load(() => Saver(data, puzzles));
+        var level = data.CollectableLevels[0];
+        GameSaver.SaveID(level.DataKrystals[0].ID);
+        GameSaver.SaveIDUsed(level.PuzzleItems[0].ID);
+        GameSaver.SaveID(puzzles.AllPuzzles[0].LevelPuzzles[0].ID);
+        GameSaver.SaveID(level.Level.ID);
+
+        World.Start(save);
+        data = Resources.Load<CollectableData>("Items/CollectableData");
+        puzzles = Resources.Load<PuzzleCollection>("Items/PuzzleCollection");
+        level = data.CollectableLevels[0];
+        Assert.False(level.DataKrystals[0].Picked);
+        World.Load(() => Saver(data, puzzles));
+
+        Assert.True(level.DataKrystals[0].Picked);
+        Assert.True(level.PuzzleItems[0].Picked && level.PuzzleItems[0].Used);
+        Assert.True(puzzles.AllPuzzles[0].LevelPuzzles[0].Solved);
+        Assert.False(puzzles.AllPuzzles[0].LevelPuzzles[1].Solved);
+        Assert.True(level.Level.Completed);
+        Assert.False(data.CollectableLevels[1].Level.Completed);
+    }
+
+    [Fact]
+    public void LevelsStayUnboughtUntilThePurchaseKeyIsSaved()
+    {
+        World.Start();
+        var data = Resources.Load<CollectableData>("Items/CollectableData");
+        World.Load(() => Saver(data, Resources.Load<PuzzleCollection>("Items/PuzzleCollection")));
+        Assert.False(data.CollectableLevels[1].Level.Bought);
+        GameSaver.SaveID(GameSaver.Instance.ChaptersBoughtSave);
+        Assert.True(data.CollectableLevels[1].Level.Bought);
+    }
+}
