@@ -112,6 +112,14 @@ public class ARSessionAnchor : MonoBehaviour
 
     void Update()
     {
+        m_supported = ARSubsystemManager.systemState != ARSystemState.Unsupported;
+        if (!m_started && (ARSubsystemManager.systemState == ARSystemState.SessionInitializing || ARSubsystemManager.systemState == ARSystemState.SessionTracking))
+        {
+            m_cameraSubsystem = ARSubsystemManager.cameraSubsystem;
+            m_refSystem = ARSubsystemManager.referencePointSubsystem;
+            m_started = true;
+        }
+
         // Latches once tracking has been seen and is only reset in Awake. Status uses it to tell
         // lost tracking from never having tracked.
         if (ARSubsystemManager.systemState == ARSystemState.SessionTracking && ARSubsystemManager.sessionSubsystem.TrackingState == UnityEngine.Experimental.XR.TrackingState.Tracking)

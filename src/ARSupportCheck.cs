@@ -21,6 +21,6 @@ public class ARSupportCheck : MonoBehaviour
 
     private bool IsSupportingAR()
     {
-        return true;
+        return ARSubsystemManager.systemState != ARSystemState.Unsupported;
     }
 }

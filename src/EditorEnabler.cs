@@ -8,11 +8,24 @@ public class EditorEnabler : MonoBehaviour
 	public bool EnableOnMobile;
 	public bool EnableOnPCAndMac;
 
-	/// <summary>
-	/// Only EnableOnPCAndMac is read here.
-	/// </summary>
 	void OnEnable()
 	{
-		ObjectToEnable.SetActive(EnableOnPCAndMac);
+		switch (Application.platform)
+		{
+			case RuntimePlatform.WindowsEditor:
+			case RuntimePlatform.OSXEditor:
+			case RuntimePlatform.LinuxEditor:
+				ObjectToEnable.SetActive(EnableInEditor);
+				break;
+
+			case RuntimePlatform.IPhonePlayer:
+			case RuntimePlatform.Android:
+				ObjectToEnable.SetActive(EnableOnMobile);
+				break;
+
+			default:
+				ObjectToEnable.SetActive(EnableOnPCAndMac);
+				break;
+		}
 	}
 }

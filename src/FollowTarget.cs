@@ -17,7 +17,7 @@ public class FollowTarget : MonoBehaviour
     void LateUpdate()
     {
         // With trackMainCamera, a missing or inactive target is replaced by the main camera.
-        if (!Target || (!Target.gameObject.activeInHierarchy && trackMainCamera))
+        if (trackMainCamera && (!Target || !Target.gameObject.activeInHierarchy))
         {
             var mainCamera = GameObject.FindGameObjectWithTag("MainCamera");
             if (mainCamera != null)

@@ -287,10 +287,9 @@ public class GenericSounds : MonoBehaviour
         }
         else
         {
-            foreach (AudioSourceSettings source in m_activeSources)
+            foreach (AudioSourceSettings source in m_activeSources.ToArray())
             {
                 StopFromList(source);
-                return;
             }
         }
         m_sequenceIsActive = false;

@@ -67,8 +67,7 @@ public class ItemDataKrystal : Item
     }
 
     /// <summary>
-    /// Opens the note, waits one second, then fills the text; the loop has no yield, so the full
-    /// text appears in one frame.
+    /// Opens the note, waits one second, then types the text one character a frame.
     /// </summary>
     public IEnumerator PrintNoteText()
     {
@@ -83,6 +82,7 @@ public class ItemDataKrystal : Item
         {
             m_currentText += m_textToPrint[ index++ ];
             Text.text = m_currentText;
+            yield return null;
         }
     }
 }

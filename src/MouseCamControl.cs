@@ -19,7 +19,7 @@ public class MouseCamControl : MonoBehaviour {
 	void Start () {
 		m_angles.x = 0.0f;
 		if ( !ContentFrame ) {
-			m_angles.y = Mathf.Atan2( transform.localPosition.y, transform.localPosition.x );
+			m_angles.y = Mathf.Atan2( transform.localPosition.y, transform.localPosition.x ) * Mathf.Rad2Deg;
 			m_dist = transform.localPosition.magnitude;
 		}
 	}

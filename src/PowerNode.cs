@@ -160,7 +160,8 @@ public class PowerNode : MonoBehaviour
     Vector3 m_cachedPos = Vector3.zero;
     public void AutoPreSetup()
     {
-        
+        m_system = GetComponentInParent<PowerSystem>();
+        m_segments.Clear();
     }
 
     public void AutoPostSetup()
@@ -308,7 +309,7 @@ public class PowerNode : MonoBehaviour
 
     // ----
 
-    private float m_scanRadius;
+    private float m_scanRadius = 0.1f;
     private LayerMask m_scanLayers;
     /// <summary>
     /// Shared buffer of 10 for all nodes; extra overlaps beyond it are dropped.

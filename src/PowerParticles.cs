@@ -16,6 +16,7 @@ public class PowerParticles : MonoBehaviour
 
 	public void  EmitSegment(Vector3 fromPos, Vector3 toPos)
 	{
+		StartCoroutine(Emit(fromPos, toPos));
 	}
 
 	IEnumerator Emit (Vector3 fromPos, Vector3 toPos)

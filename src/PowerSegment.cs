@@ -69,6 +69,9 @@ public class PowerSegment : MonoBehaviour
 
     public void AutoSetup()
     {
+        m_system = GetComponentInParent<PowerSystem>();
+        if (m_nodeA) m_nodeA.AttachSegment(this);
+        if (m_nodeB) m_nodeB.AttachSegment(this);
     }
 
     public void AutoRot()

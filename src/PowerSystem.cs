@@ -48,6 +48,16 @@ public class PowerSystem : MonoBehaviour
     
     public void AutoSetup()
     {
+        m_nodes    = GetComponentsInChildren<PowerNode>( true );
+        m_segments = GetComponentsInChildren<PowerSegment>( true );
+        m_canvases = GetComponentsInChildren<PowerCanvas>( true );
+
+        foreach ( var node in m_nodes )             node.AutoPreSetup();
+        foreach ( var segment in m_segments )       segment.AutoSetup();
+        foreach ( var canvas in m_canvases )        canvas.AutoSetup();
+        foreach ( var fuseBox in GetComponentsInChildren<PowerFuseBox>( true ) ) fuseBox.AutoSetup();
+
+        InvalidateCircuits();
     }
 
     public void InvalidateCircuits()
@@ -123,6 +133,9 @@ public class PowerSystem : MonoBehaviour
             PoweredSegmentAudio.transform.position = powerSegment.transform.position;
             PoweredSegmentAudio.PlaySequence();
         }
+
+        if ( !m_PowerParticles )
+            m_PowerParticles = Instantiate( Prefab_PowerParticles, transform ).GetComponent<PowerParticles>();
 
         m_PowerParticles.EmitSegment( powerSegment.EndPointA, powerSegment.EndPointB );
     }

@@ -22,7 +22,7 @@ public class RateCondition : MonoBehaviour
         if (!completedOnce)
             return;
 
-        if (LastCompletedLevelIndex == 0 && !GameSaver.Instance.HasRatedAfterLevel2 ||
+        if (LastCompletedLevelIndex == 1 && !GameSaver.Instance.HasRatedAfterLevel2 ||
             LastCompletedLevelIndex == 3 && !GameSaver.Instance.HasRatedAfterLevel4)
         {
             StartCoroutine(ReviewRoutine());

@@ -69,6 +69,7 @@ public class SimplePosition : MonoBehaviour
 	public void MoveToOffset()
 	{
 		m_movingToLocation = true;
+		m_returnTimer = ReturnTime;
 	}
 	
 	public void MoveToStart()

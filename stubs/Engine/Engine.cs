@@ -309,7 +309,8 @@ namespace UnityEngine
         // ---- finding ----
         internal static IEnumerable<GameObject> AllGameObjects(bool prefabsToo = false)
         {
-            var scenes = SceneManager.s_loaded.Append(s_dontDestroy);
+            // The scene loaded last is searched first.
+            var scenes = SceneManager.s_loaded.AsEnumerable().Reverse().Append(s_dontDestroy);
             var roots = scenes.SelectMany(s => s.roots);
             if (prefabsToo) roots = roots.Concat(EngineHost.s_prefabs.Where(p => !p.m_destroyed));
             return roots.ToArray().SelectMany(Tree);
