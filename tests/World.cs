@@ -14,6 +14,7 @@ static class World
         dataDir ??= Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         EngineHost.LogToConsole = false;
         EngineHost.Reset(dataDir);
+        GameScenes.Register();
         return dataDir;
     }
 

@@ -1,0 +1,22 @@
+using UnityEngine;
+using Xunit;
+
+public class ExampleTests
+{
+    [Fact]
+    public void PlayThroughReachesTheFinishScreenAndTheSaveComesBack()
+    {
+        string save = World.Start();
+        PlayThrough.FirstRun(save);
+
+        Assert.True(GameObject.Find("LevelFinished").activeInHierarchy);
+        Assert.Equal(1, PlayerPrefs.GetInt("level-1"));
+        Assert.Equal(1, PlayerPrefs.GetInt("level-1-power"));
+        Assert.Equal(2, PlayerPrefs.GetInt("level-1-fuse"));
+        Assert.Equal(1, PlayerPrefs.GetInt("level-1-krystal"));
+
+        PlayThrough.SecondRun(save);
+        Assert.Equal("FuseSlot", PlayThrough.Find<ItemSceneSlot>().name);
+        Assert.Equal(1f, PlayThrough.Find<ItemSceneSlot>().Value);
+    }
+}
