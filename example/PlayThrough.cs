@@ -15,7 +15,7 @@ public static class PlayThrough
         if (!EngineHost.RunUntil(done, FrameLimit)) throw new TimeoutException("Gave up waiting for " + what);
     }
 
-    static void Wait(float seconds) => EngineHost.Frame(Mathf.CeilToInt(seconds / EngineHost.FrameTime));
+    public static void Wait(float seconds) => EngineHost.Frame(Mathf.CeilToInt(seconds / EngineHost.FrameTime));
 
     static void Tap(Vector2 screen)
     {
@@ -26,8 +26,8 @@ public static class PlayThrough
     }
 
     static Vector2 OnScreen(string name) => Camera.main.WorldToScreenPoint(GameObject.Find(name).transform.position);
-    static void TapButton(string name) => Tap(((RectTransform)GameObject.Find(name).transform).screenRect.center);
-    static void TapObject(string name) => Tap(OnScreen(name));
+    public static void TapButton(string name) => Tap(((RectTransform)GameObject.Find(name).transform).screenRect.center);
+    public static void TapObject(string name) => Tap(OnScreen(name));
     static bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
     static bool FadeClear() => UnityEngine.Object.FindObjectOfType<RoomLoadFade>().IsClear;
     public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
@@ -69,7 +69,7 @@ public static class PlayThrough
         Until(() => Find<SignalCombo2>().IsSolved, "the power to reach the finish");
     }
 
-    static void TakePortal(string portal, string room)
+    public static void TakePortal(string portal, string room)
     {
         TapObject(portal);
         Until(() => Find<LevelNavigator>().CurrentRoom.name == room && FadeClear(), room);
