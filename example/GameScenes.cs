@@ -236,6 +236,18 @@ public static class GameScenes
         return krystal;
     }
 
+    /// <summary>A power finish with the parts its prefab holds: progress mesh, sounds and effects.</summary>
+    public static PowerFinish PowerFinish(Transform parent, Vector3 position)
+    {
+        var end = Go("Finish", parent, position);
+        Go("Progress", end.transform).Add<MeshRenderer>();
+        Sounds("ChargeAudio", end.transform);
+        Sounds("FinishAudio", end.transform);
+        Go("ChargeEffect", end.transform).Add<ParticleSystem>(p => p.main.playOnAwake = false);
+        Go("FinishEffect", end.transform).Add<ParticleSystem>(p => p.main.playOnAwake = false);
+        return end.Add<PowerFinish>();
+    }
+
     /// <summary>A powered start wired to a node; the path from the node to the finish is drawn
     /// by the player on the canvas. The finished power solves the puzzle.</summary>
     public static PowerSystem PowerPuzzle(Transform parent, Vector3 position, Puzzle puzzle)
@@ -244,13 +256,8 @@ public static class GameScenes
         system.Prefab_PowerParticles = Resources.Load<GameObject>("Prefabs/PowerParticles");
         var start = Go("Start", system.transform, new Vector3(-0.3f, 0, 0)).Add<PowerStart>();
         var node = Go("Node", system.transform).Add<PowerNode>();
-        var end = Go("Finish", system.transform, new Vector3(0.3f, 0, 0));
-        Go("Progress", end.transform).Add<MeshRenderer>();
-        Sounds("ChargeAudio", end.transform);
-        Sounds("FinishAudio", end.transform);
-        Go("ChargeEffect", end.transform).Add<ParticleSystem>(p => p.main.playOnAwake = false);
-        Go("FinishEffect", end.transform).Add<ParticleSystem>(p => p.main.playOnAwake = false);
-        var finish = end.Add<PowerFinish>();
+        var finish = PowerFinish(system.transform, new Vector3(0.3f, 0, 0));
+        var end = finish.gameObject;
         Go("Wire", system.transform).Add<PowerSegment>(s => { s.m_nodeA = start; s.m_nodeB = node; });
         Go("Path", system.transform).Add<PowerSegment>(s => { s.m_nodeA = node; s.m_nodeB = finish; s.isManual = true; });
         Go("Canvas", system.transform, new Vector3(0, 0, 0.05f)).Add<BoxCollider>(b => b.size = new Vector3(1, 0.4f, 0.02f)).gameObject.Add<PowerCanvas>();

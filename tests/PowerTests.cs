@@ -1,0 +1,130 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using static Build;
+
+public class PowerTests
+{
+    /// <summary>The beam effect prefabs, with the particles and sounds they hold.</summary>
+    static void BeamEffects()
+    {
+        foreach (string effect in new[] { "BeamImpactEffect", "BeamBlockImpactEffect", "BeamKrystalImpactEffect" })
+            EngineHost.RegisterPrefab("Effects/" + effect, p => { p.Add<ParticleSystem>(); p.Add<GenericSounds>(); });
+    }
+
+    /// <summary>A power system with a start wired to a beam that points along x.</summary>
+    static PowerBeam Beam(Vector3 position)
+    {
+        BeamEffects();
+        Camera("Camera").transform.position = new Vector3(0, 0, -5);
+        var system = Go("Beams").Add<PowerSystem>();
+        var start = Go("Start", system.transform).Add<PowerStart>();
+        var beam = Go("Beam", system.transform, position).Add<PowerBeam>(b => b.m_BeamBlockingLayers = 1);
+        Sounds("BeamSound", beam.transform);
+        beam.transform.rotation = Quaternion.LookRotation(Vector3.right);
+        Go("Wire", system.transform).Add<PowerSegment>(s => { s.m_nodeA = start; s.m_nodeB = beam; });
+        return beam;
+    }
+
+    /// <summary>The camera and pointer input of the level, looking at the power puzzle of level 1.</summary>
+    static PowerSystem PuzzleScene()
+    {
+        var camera = Camera("Camera");
+        camera.transform.position = new Vector3(0, 0.5f, -1.1f);
+        camera.transform.LookAt(new Vector3(0, -0.2f, 0));
+        Go("EventSystem").Add<EventSystem>();
+        var pointer = Ui<Image>("Pointer", Canvas("Canvas"), Vector2.zero, Vector2.zero).gameObject.Add<ScenePointerHandler>();
+        return GameScenes.PowerPuzzle(null, new Vector3(0, -0.2f, 0), Resources.Load<Puzzle>("Puzzles/Level1_Power"));
+    }
+
+    [Fact]
+    public void J8_DrawingThePathCarriesPowerToTheFinishWhichChargesFiresAndSignals()
+    {
+        World.Start();
+        PowerSystem system = null;
+        PowerNodeReader reader = null;
+        LaserCompletionReader completion = null;
+        int finished = 0, powered = 0, completed = 0;
+        World.Load(() =>
+        {
+            system = PuzzleScene();
+            var finish = system.GetComponentInChildren<PowerFinish>();
+            finish.m_finishEvent.AddPersistentListener(() => finished++);
+            reader = World.Add<PowerNodeReader>("Reader", r => { r.NodesToRead.Add(finish); r.m_canSwitchToHave = true; });
+            reader.OnHavePower.AddPersistentListener(() => powered++);
+            completion = World.Add<LaserCompletionReader>("Completion", c => c.PowerFinishes.Add(finish));
+            completion.OnCompletion.AddPersistentListener(() => completed++);
+        });
+        EngineHost.Frame(3);
+        Assert.Equal(3, system.m_nodes.Length);
+        Assert.Equal(0, powered);
+
+        PlayThrough.DrawPowerPath();
+        var path = GameObject.Find("Path").GetComponent<PowerSegment>();
+        Assert.True(path.isFullyDrawn);
+        Assert.Equal((1, 1, 1), (finished, powered, completed));
+        Assert.Equal(1f, system.GetComponentInChildren<PowerFinish>().m_SignalSource.Value);
+        Assert.Equal(1, PlayerPrefs.GetInt("level-1-power"));
+        Assert.True(system.m_PowerParticles.GetComponent<ParticleSystem>().isPlaying);
+    }
+
+    [Fact]
+    public void ADrawThatLeavesThePathFailsAndCarriesNoPower()
+    {
+        World.Start();
+        PowerSystem system = null;
+        World.Load(() => system = PuzzleScene());
+        EngineHost.Frame(3);
+        var cam = UnityEngine.Camera.main;
+        Vector2 from = cam.WorldToScreenPoint(GameObject.Find("Node").transform.position);
+        Vector2 away = cam.WorldToScreenPoint(GameObject.Find("Node").transform.position + new Vector3(0.1f, 0.3f, 0));
+        EngineHost.PointerDown(from);
+        EngineHost.Frame();
+        EngineHost.PointerDrag(Vector2.Lerp(from, away, 0.5f));
+        EngineHost.Frame();
+        EngineHost.PointerDrag(away);
+        EngineHost.PointerUp(away);
+        World.Seconds(3);
+        Assert.False(GameObject.Find("Path").GetComponent<PowerSegment>().isFullyDrawn);
+        Assert.Equal(0, system.GetComponentInChildren<PowerFinish>().m_currentCharge);
+    }
+
+    [Fact]
+    public void J9_APoweredBeamReflectsOffAReflectorAndChargesTheFinishItHits()
+    {
+        World.Start();
+        PowerBeam beam = null;
+        PowerFinish finish = null;
+        World.Load(() =>
+        {
+            beam = Beam(new Vector3(0.5f, 0, 0));
+            var mirror = Tappable<BeamReflector>("Mirror", null, new Vector3(2, 0, 0), 0.2f);
+            mirror.transform.rotation = Quaternion.Euler(0, -45, 0);
+            finish = GameScenes.PowerFinish(beam.transform.parent, new Vector3(2, 0, -1.5f));
+            finish.gameObject.Add<BoxCollider>(b => b.size = Vector3.one * 0.5f);
+        });
+        Assert.True(EngineHost.RunUntil(() => finish.Finished, 200));
+        Assert.True(beam.m_animatedDist > 2);
+        Assert.Equal(finish.gameObject, beam.m_hitObject);
+    }
+
+    [Fact]
+    public void ABeamStopsAtABlock()
+    {
+        World.Start();
+        PowerBeam beam = null;
+        PowerFinish finish = null;
+        World.Load(() =>
+        {
+            beam = Beam(Vector3.zero);
+            Tappable<BeamBlock>("Block", null, new Vector3(1, 0, 0), 0.2f);
+            finish = GameScenes.PowerFinish(beam.transform.parent, new Vector3(2, 0, 0));
+            finish.gameObject.Add<BoxCollider>(b => b.size = Vector3.one * 0.2f);
+        });
+        World.Seconds(4);
+        Assert.Equal(0, finish.m_currentCharge);
+        Assert.Null(beam.m_hitObject);
+        Assert.Single(beam.GetComponent<BeamFeedback>().BlockHits);
+    }
+}
