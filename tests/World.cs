@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -36,4 +38,53 @@ static class World
     }
 
     public static void Seconds(float seconds) => EngineHost.Frame(Mathf.CeilToInt(seconds / EngineHost.FrameTime));
+
+    /// <summary>A camera two units in front of the origin, and the scene's pointer handler on a full-screen image.</summary>
+    /// <summary>A camera two units in front of the origin, and the scene's pointer handler on a full-screen image.</summary>
+    public static ScenePointerHandler PointerScene()
+    {
+        var camera = Build.Camera("Camera");
+        camera.transform.position = new Vector3(0, 0, -2);
+        Build.Go("EventSystem").Add<EventSystem>();
+        var frames = Build.Go("Frames").Add<ContentFrameManager>();
+        frames.TargetFrame = Build.Frame("TargetFrame", null);
+        var pointer = Build.Ui<Image>("Pointer", Build.Canvas("Canvas"), Vector2.zero, Vector2.zero).gameObject.Add<ScenePointerHandler>();
+        pointer.ContentFrameManager = frames;
+        pointer.OrbitParams.ContentFrame = pointer.OrbitParams.CameraLookObject = frames.TargetFrame;
+        frames.ScenePointerHandler = pointer;
+        frames.m_curRoom = Build.Go("Room").Add<Room>(r => r.ContentFrame = Build.Frame("RoomFrame", r.transform));
+        return pointer;
+    }
+
+    /// <summary>Shows the room, as the level does once its scenes are loaded.</summary>
+    public static void Enter()
+    {
+        var frames = UnityEngine.Object.FindObjectOfType<ContentFrameManager>();
+        frames.SetContentVisibility(true);
+        frames.NavigateToRoom(frames.m_curRoom);
+    }
+
+    public static readonly Vector2 Center = new Vector2(640, 360);
+
+    public static void Drag(Vector2 from, Vector2 to)
+    {
+        EngineHost.PointerDown(from);
+        EngineHost.Frame();
+        for (int i = 1; i <= 10; i++)
+        {
+            EngineHost.PointerDrag(Vector2.Lerp(from, to, i / 10f));
+            EngineHost.Frame();
+        }
+        EngineHost.PointerUp(to);
+        EngineHost.Frame();
+    }
+
+    public static void Tap(Vector3 world)
+    {
+        Vector2 p = UnityEngine.Camera.main.WorldToScreenPoint(world);
+        EngineHost.PointerDown(p);
+        EngineHost.Frame();
+        EngineHost.PointerUp(p);
+        EngineHost.Frame();
+    }
 }
