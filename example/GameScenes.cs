@@ -18,6 +18,8 @@ public static class GameScenes
         EngineHost.RegisterScene("MainScene", MainScene);
         EngineHost.RegisterScene("Level1_Rooms", Level1Rooms);
         EngineHost.RegisterPrefab("Prefabs/DataKrystal", prefab => DataKrystal(prefab));
+        EngineHost.RegisterPrefab("Prefabs/Relic", prefab => prefab.Add<ItemRelic>());
+        EngineHost.RegisterPrefab("Prefabs/Photo", prefab => prefab.Add<ItemPhoto>(p => p.m_renderer = prefab.Add<MeshRenderer>()));
         EngineHost.RegisterPrefab("Prefabs/FuseConnector", prefab =>
         {
             prefab.Add<BoxCollider>();

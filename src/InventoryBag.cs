@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The bag of collectables. A picked krystal, relic or photo is saved and stays in the bag; a bag
-/// button shows a picked one again at ItemPivot, and its pair closes it.
+/// The bag of collectables. A picked krystal or relic is saved and stays in the bag; a bag button
+/// shows one again at ItemPivot, and its pair closes it.
 /// </summary>
 public class InventoryBag : MonoBehaviour
 {
@@ -17,15 +17,11 @@ public class InventoryBag : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows a collectable from the bag; one not picked yet is not in the bag.
+    /// Shows a collectable from the bag: the note prints, the relic can play its voice-over, the
+    /// photo shows.
     /// </summary>
     public void OpenBagItem( ItemCollectable collectable )
     {
-        if ( !collectable.Picked )
-        {
-            return;
-        }
-
         CloseBagItem();
         m_shownItem = Instantiate( collectable.ObjectReference, ItemPivot ).GetComponent<Item>();
         m_shownItem.FromBagInventory = true;

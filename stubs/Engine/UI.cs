@@ -216,13 +216,13 @@ namespace UnityEngine.EventSystems
         public bool IsPointerOverGameObject() => s_pointers.Count > 0 && s_pointers.Values.Any(p => p.pointerPress != null);
         public bool IsPointerOverGameObject(int pointerId) => s_pointers.TryGetValue(pointerId, out var p) && p.pointerPress != null;
 
-        /// <summary>The topmost raycast-target graphic under a screen position: a later sibling or a
-        /// higher canvas sorting order lies on top.</summary>
+        /// <summary>The topmost raycast-target graphic of a canvas under a screen position: a later
+        /// sibling or a higher canvas sorting order lies on top.</summary>
         internal static GameObject Hit(Vector2 position) =>
             Object.FindObjectsOfType<UI.Graphic>()
-                .Where(g => g.enabled && g.raycastTarget && g.transform is RectTransform rt && rt.screenRect.Contains(position))
-                .Select((g, order) => (g, order, sort: g.GetComponentsInParent<Canvas>().FirstOrDefault()?.sortingOrder ?? 0))
-                .OrderBy(x => x.sort).ThenBy(x => x.order).Select(x => x.g.gameObject).LastOrDefault();
+                .Select((g, order) => (g, order, canvas: g.GetComponentInParent<Canvas>()))
+                .Where(x => x.canvas != null && x.g.enabled && x.g.raycastTarget && x.g.transform is RectTransform rt && rt.screenRect.Contains(position))
+                .OrderBy(x => x.canvas.sortingOrder).ThenBy(x => x.order).Select(x => x.g.gameObject).LastOrDefault();
 
         static T Handler<T>(GameObject go) where T : class =>
             go?.GetComponentsInParent<Component>().OfType<T>().FirstOrDefault(h => !(h is Behaviour b) || b.isActiveAndEnabled);
