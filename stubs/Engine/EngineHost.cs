@@ -23,6 +23,8 @@ namespace UnityEngine
             s_prefabs.Clear();
             Resources.Reset();
             Time.Reset();
+            AudioListener.volume = 1f;
+            Shader.s_globals.Clear();
             Input.Reset();
             EventSystems.EventSystem.Reset();
             Log.Clear();
