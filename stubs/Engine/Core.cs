@@ -13,8 +13,10 @@ namespace UnityEngine
     {
         internal static float s_time, s_fixedTime, s_delta, s_unscaledTime, s_unscaledDelta;
         internal static int s_frame;
-        public static float time => s_time;
-        public static float deltaTime => s_delta;
+        internal static bool s_inFixedStep;
+        /// <summary>Inside FixedUpdate these are the fixed step's time and length, as the engine gives them.</summary>
+        public static float time => s_inFixedStep ? s_fixedTime : s_time;
+        public static float deltaTime => s_inFixedStep ? fixedDeltaTime : s_delta;
         public static float smoothDeltaTime => s_delta;
         public static float unscaledTime => s_unscaledTime;
         public static float unscaledDeltaTime => s_unscaledDelta;

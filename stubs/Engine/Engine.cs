@@ -152,11 +152,13 @@ namespace UnityEngine
             SceneManager.ProcessPending();
             foreach (MonoBehaviour mb in s_behaviours.ToArray())
                 if (mb.m_live && !mb.m_started && !mb.m_destroyed) { mb.m_started = true; Send(mb, "Start"); }
-            while (Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f)
+            while (Time.s_fixedTime + Time.fixedDeltaTime <= Time.s_time + 1e-5f)
             {
                 Time.s_fixedTime += Time.fixedDeltaTime;
+                Time.s_inFixedStep = true;
                 foreach (MonoBehaviour mb in Running()) if (mb.m_live) Send(mb, "FixedUpdate");
                 Physics.Simulate(Time.fixedDeltaTime);
+                Time.s_inFixedStep = false;
             }
             foreach (MonoBehaviour mb in Running()) if (mb.m_live) Send(mb, "Update");
             foreach (Video.VideoPlayer vp in Video.VideoPlayer.s_playing.ToArray()) vp.Tick();
