@@ -127,4 +127,125 @@ public class PowerTests
         Assert.Null(beam.m_hitObject);
         Assert.Single(beam.GetComponent<BeamFeedback>().BlockHits);
     }
+
+    static T Node<T>(PowerSystem system, string name, float x, float y = 0) where T : PowerNode =>
+        Go(name, system.transform, new Vector3(x, y, 0)).Add<T>();
+
+    static PowerSegment Wire(PowerNode a, PowerNode b, bool manual = false) =>
+        Go(a.name + "-" + b.name, a.transform.parent).Add<PowerSegment>(w => { w.m_nodeA = a; w.m_nodeB = b; w.isManual = manual; });
+
+    [Fact]
+    public void AGateOpensOnlyWithEnoughLiveInputsAndDrivesAMotor()
+    {
+        World.Start();
+        PowerSegment second = null;
+        PowerMotor motor = null;
+        World.Load(() =>
+        {
+            Camera("Camera");
+            var system = Go("Power").Add<PowerSystem>();
+            var gate = Node<PowerGate>(system, "Gate", 0);
+            Wire(Node<PowerStart>(system, "A", -1), gate);
+            second = Wire(Node<PowerStart>(system, "B", -1, 1), gate, true);
+            motor = Node<PowerMotor>(system, "Motor", 1);
+            Go("Body", motor.transform);
+            motor.Target = Go("Door").transform;
+            motor.OffState = Go("Closed").transform;
+            motor.OnState = Go("Open", null, new Vector3(0, 2, 0)).transform;
+            gate.OutputSegment = Wire(gate, motor);
+        });
+        World.Seconds(1);
+        Assert.Equal(0, motor.Target.position.y, 3);
+        second.isFullyDrawn = true;
+        World.Seconds(1);
+        Assert.Equal(2, motor.Target.position.y, 3);
+        second.isFullyDrawn = false;
+        World.Seconds(1);
+        Assert.Equal(0, motor.Target.position.y, 3);
+    }
+
+    [Fact]
+    public void AKrystalChargesFromItsProducerThenDischargesIntoTheFinish()
+    {
+        World.Start();
+        BeamEffects();
+        PowerSegment feed = null;
+        PowerKrystal krystal = null;
+        PowerFinish finish = null;
+        World.Load(() =>
+        {
+            Camera("Camera");
+            var system = Go("Power").Add<PowerSystem>();
+            krystal = Node<PowerKrystal>(system, "Krystal", 0);
+            Go("Body", krystal.transform).Add<MeshRenderer>(r => r.sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null) });
+            feed = Wire(Node<PowerStart>(system, "Start", -1), krystal, true);
+            feed.isFullyDrawn = true;
+            finish = GameScenes.PowerFinish(system.transform, new Vector3(1, 0, 0));
+            Wire(krystal, finish);
+        });
+        World.Seconds(1);
+        Assert.InRange(krystal.m_currentCharge, 0.8f, 1.2f);
+        Assert.Equal(0, finish.m_currentCharge);
+        Assert.True(EngineHost.RunUntil(() => krystal.m_wasFull, 60));
+        feed.isFullyDrawn = false;
+        World.Seconds(1);
+        Assert.InRange(krystal.m_currentCharge, 0.5f, 1.5f);
+        Assert.InRange(finish.m_currentCharge, 0.5f, 1.5f);
+        World.Seconds(1.5f);
+        Assert.Equal(0, krystal.m_currentCharge);
+        Assert.True(finish.Finished);
+    }
+
+    [Fact]
+    public void AFuseBoxPassesPowerOnlyOnceAFuseSitsInItsSlot()
+    {
+        World.Start();
+        ItemSceneSlot slot = null;
+        ItemPuzzle fuse = null;
+        PowerFinish finish = null;
+        World.Load(() =>
+        {
+            Camera("Camera");
+            var system = Go("Power").Add<PowerSystem>();
+            var box = Node<PowerFuseBox>(system, "Box", 0);
+            slot = Go("Slot", box.transform).Add<ItemSceneSlot>(s => s.RequiredItemName = "Fuse");
+            slot.ItemPivot = Go("Pivot", slot.transform).transform;
+            Wire(Node<PowerStart>(system, "Start", -1), box);
+            finish = GameScenes.PowerFinish(system.transform, new Vector3(1, 0, 0));
+            Wire(box, finish);
+            fuse = Go("Fuse", null, new Vector3(0, 5, 0)).Add<ItemPuzzle>();
+        });
+        World.Seconds(1);
+        Assert.Equal(0, finish.m_currentCharge);
+        Assert.True(slot.CanAttachItem(fuse));
+        slot.AttachItem(fuse);
+        Assert.True(slot.transform.parent.GetComponent<PowerFuseBox>().IsConnected);
+        Assert.False(fuse.enabled);
+        World.Seconds(1);
+        Assert.True(finish.m_currentCharge > 0.5f);
+    }
+
+    [Fact]
+    public void TheStrongerProducerClaimsTheNodesItReaches()
+    {
+        World.Start();
+        PowerNode middle = null;
+        PowerStart start = null;
+        World.Load(() =>
+        {
+            Camera("Camera");
+            var system = Go("Power").Add<PowerSystem>();
+            BeamEffects();
+            var krystal = Node<PowerKrystal>(system, "Krystal", 1);
+            Go("Body", krystal.transform).Add<MeshRenderer>(r => r.sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null) });
+            krystal.m_currentCharge = 2;
+            krystal.NeverDischarge = true;
+            middle = Node<PowerNode>(system, "Middle", 0);
+            start = Node<PowerStart>(system, "Start", -1);
+            Wire(krystal, middle);
+            Wire(start, middle);
+        });
+        World.Seconds(0.2f);
+        Assert.Same(start, middle.HighestConnectedProducer);
+    }
 }
