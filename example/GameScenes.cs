@@ -46,11 +46,7 @@ public static class GameScenes
 
     static void MainMenu()
     {
-        Go("GameSaver").Add<GameSaver>(s =>
-        {
-            s.Collectables = Resources.Load<CollectableData>("Items/CollectableData");
-            s.PuzzlesCollectables = Resources.Load<PuzzleCollection>("Items/PuzzleCollection");
-        });
+        Saver();
         var music = Go("GlobalMusic").Add<GlobalMusic>();
         music.MenuMusic = Sounds("MenuMusic", music.transform, "Menu");
         music.ComicMusic = Sounds("ComicMusic", music.transform, "Comic");
@@ -70,6 +66,13 @@ public static class GameScenes
         load.LoadFade = fade;
         load.ComicControl.ComicFade = fade;
     }
+
+    /// <summary>The game saver with the game's data.</summary>
+    public static GameSaver Saver() => Go("GameSaver").Add<GameSaver>(s =>
+    {
+        s.Collectables = Resources.Load<CollectableData>("Items/CollectableData");
+        s.PuzzlesCollectables = Resources.Load<PuzzleCollection>("Items/PuzzleCollection");
+    });
 
     static LevelEnabler LevelButton(Transform canvas, string name, Vector2 position, Level level, Level after, SimpleSceneLoad load)
     {

@@ -17,7 +17,7 @@ public static class PlayThrough
 
     public static void Wait(float seconds) => EngineHost.Frame(Mathf.CeilToInt(seconds / EngineHost.FrameTime));
 
-    static void Tap(Vector2 screen)
+    public static void Tap(Vector2 screen)
     {
         EngineHost.PointerDown(screen);
         EngineHost.Frame();
@@ -55,9 +55,9 @@ public static class PlayThrough
         Wait(0.5f);
     }
 
-    public static void DrawPowerPath()
+    /// <summary>A press, a drag in ten steps, one a frame, and a release.</summary>
+    public static void Drag(Vector2 from, Vector2 to)
     {
-        Vector2 from = OnScreen("Node"), to = OnScreen("Finish");
         EngineHost.PointerDown(from);
         EngineHost.Frame();
         for (int i = 1; i <= 10; i++)
@@ -66,6 +66,12 @@ public static class PlayThrough
             EngineHost.Frame();
         }
         EngineHost.PointerUp(to);
+        EngineHost.Frame();
+    }
+
+    public static void DrawPowerPath()
+    {
+        Drag(OnScreen("Node"), OnScreen("Finish"));
         Until(() => Find<SignalCombo2>().IsSolved, "the power to reach the finish");
     }
 

@@ -67,11 +67,7 @@ public class ItemTests
         World.Load(() =>
         {
             World.PointerScene();
-            World.Add<GameSaver>("GameSaver", s =>
-            {
-                s.Collectables = Resources.Load<CollectableData>("Items/CollectableData");
-                s.PuzzlesCollectables = Resources.Load<PuzzleCollection>("Items/PuzzleCollection");
-            });
+            GameScenes.Saver();
             bag = World.Add<InventoryBag>("Bag", b => b.ItemPivot = Go("BagPivot").transform);
             relics = World.Add<RelicController>("Relics", r =>
             {

@@ -8,12 +8,6 @@ using static Build;
 
 public class MenuTests
 {
-    static GameSaver Saver() => World.Add<GameSaver>("GameSaver", s =>
-    {
-        s.Collectables = Resources.Load<CollectableData>("Items/CollectableData");
-        s.PuzzlesCollectables = Resources.Load<PuzzleCollection>("Items/PuzzleCollection");
-    });
-
     static LevelEnabler Enabler(string level, Level after = null) => World.Add<LevelEnabler>(level, e =>
     {
         e.LevelToLoad = Resources.Load<Level>("Levels/" + level);
@@ -40,7 +34,7 @@ public class MenuTests
 
     static TrailerController Trailer()
     {
-        var saver = Saver();
+        var saver = GameScenes.Saver();
         var music = World.Add<GlobalMusic>("GlobalMusic", m => m.MenuMusic = Sounds("Menu", null, "Menu"));
         Transform canvas = Canvas("Canvas");
         var trailer = World.Add<TrailerController>("Trailer", t =>
@@ -93,7 +87,7 @@ public class MenuTests
         Text found = null;
         World.Load(() =>
         {
-            Saver();
+            GameScenes.Saver();
             first = Enabler("Level1");
             second = Enabler("Level2", first.LevelToLoad);
             buy = World.Add<BuyButtonActiveCondition>("BuyAll").gameObject;
@@ -132,7 +126,7 @@ public class MenuTests
         ScrollRectTarget scroll = null;
         World.Load(() =>
         {
-            var saver = Saver();
+            var saver = GameScenes.Saver();
             var rect = Go("Scroll").Add<ScrollRect>();
             rect.content = Go("Content", rect.transform).AddComponent<RectTransform>();
             Go("Level1", rect.content).AddComponent<RectTransform>();

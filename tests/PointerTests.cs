@@ -27,7 +27,7 @@ public class PointerTests
         Assert.Equal((1, 1), (down, up));
 
         Quaternion before = UnityEngine.Camera.main.transform.rotation;
-        World.Drag(new Vector2(100, 100), new Vector2(400, 100));
+        PlayThrough.Drag(new Vector2(100, 100), new Vector2(400, 100));
         Assert.True(Quaternion.Angle(before, UnityEngine.Camera.main.transform.rotation) > 1);
         Assert.Equal((1, 1), (down, up));
     }
@@ -45,7 +45,7 @@ public class PointerTests
         });
         World.Enter();
         Quaternion before = UnityEngine.Camera.main.transform.rotation;
-        World.Drag(World.Center, World.Center + new Vector2(500, 0));
+        PlayThrough.Drag(World.Center, World.Center + new Vector2(500, 0));
         Assert.False(zoom.IsZoomedIn);
         Assert.True(Quaternion.Angle(before, UnityEngine.Camera.main.transform.rotation) > 1);
 

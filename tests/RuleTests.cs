@@ -58,18 +58,12 @@ public class RuleTests
         Assert.Equal(SceneLoader.States.Undefined, SceneLoader.GetAggregateState(new SceneLoader[0]));
     }
 
-    static GameSaver Saver() => World.Add<GameSaver>("GameSaver", s =>
-    {
-        s.Collectables = Resources.Load<CollectableData>("Items/CollectableData");
-        s.PuzzlesCollectables = Resources.Load<PuzzleCollection>("Items/PuzzleCollection");
-    });
-
     [Fact]
     public void SavedValuesMeanPickedOrPickedAndUsedAndTheRatingFlagsLatch()
     {
         World.Start();
         GameSaver saver = null;
-        World.Load(() => saver = Saver());
+        World.Load(() => saver = GameScenes.Saver());
         var level = saver.Collectables.CollectableLevels[0];
         GameSaver.SaveID(level.PuzzleItems[0].ID);
         Assert.True(level.PuzzleItems[0].Picked);
@@ -95,8 +89,8 @@ public class RuleTests
     {
         World.Start();
         GameSaver first = null, second = null;
-        World.Load(() => first = Saver());
-        World.Load(() => second = Saver());
+        World.Load(() => first = GameScenes.Saver());
+        World.Load(() => second = GameScenes.Saver());
         EngineHost.Frame();
         Assert.Same(first, GameSaver.Instance);
         Assert.False(second);

@@ -3,16 +3,13 @@ using Xunit;
 
 public class SaveTests
 {
-    static GameSaver Saver(CollectableData data, PuzzleCollection puzzles) =>
-        World.Add<GameSaver>("GameSaver", s => { s.Collectables = data; s.PuzzlesCollectables = puzzles; });
-
     [Fact]
     public void J14_PickedUsedSolvedAndCompletedComeBackAfterARestart()
     {
         string save = World.Start();
         var data = Resources.Load<CollectableData>("Items/CollectableData");
         var puzzles = Resources.Load<PuzzleCollection>("Items/PuzzleCollection");
-        World.Load(() => Saver(data, puzzles));
+        World.Load(() => GameScenes.Saver());
         var level = data.CollectableLevels[0];
         GameSaver.SaveID(level.DataKrystals[0].ID);
         GameSaver.SaveIDUsed(level.PuzzleItems[0].ID);
@@ -24,7 +21,7 @@ public class SaveTests
         puzzles = Resources.Load<PuzzleCollection>("Items/PuzzleCollection");
         level = data.CollectableLevels[0];
         Assert.False(level.DataKrystals[0].Picked);
-        World.Load(() => Saver(data, puzzles));
+        World.Load(() => GameScenes.Saver());
 
         Assert.True(level.DataKrystals[0].Picked);
         Assert.True(level.PuzzleItems[0].Picked && level.PuzzleItems[0].Used);
@@ -39,7 +36,7 @@ public class SaveTests
     {
         World.Start();
         var data = Resources.Load<CollectableData>("Items/CollectableData");
-        World.Load(() => Saver(data, Resources.Load<PuzzleCollection>("Items/PuzzleCollection")));
+        World.Load(() => GameScenes.Saver());
         Assert.False(data.CollectableLevels[1].Level.Bought);
         GameSaver.SaveID(GameSaver.Instance.ChaptersBoughtSave);
         Assert.True(data.CollectableLevels[1].Level.Bought);

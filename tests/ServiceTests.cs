@@ -13,12 +13,6 @@ using static Build;
 
 public class ServiceTests
 {
-    static GameSaver Saver() => World.Add<GameSaver>("GameSaver", s =>
-    {
-        s.Collectables = Resources.Load<CollectableData>("Items/CollectableData");
-        s.PuzzlesCollectables = Resources.Load<PuzzleCollection>("Items/PuzzleCollection");
-    });
-
     [Fact]
     public void J15_FinishPortalsShowTheirScreenAndTheLevelIsSavedCompleted()
     {
@@ -28,7 +22,7 @@ public class ServiceTests
         World.Load(() =>
         {
             World.PointerScene();
-            Saver();
+            GameScenes.Saver();
             finish = World.Add<UIFinish>("Finish", f =>
             {
                 f.LevelFinishPanel = Go("Level");
@@ -65,7 +59,7 @@ public class ServiceTests
         Purchaser purchaser = null;
         World.Load(() =>
         {
-            Saver();
+            GameScenes.Saver();
             purchaser = World.Add<Purchaser>("Store", p =>
             {
                 p.LoadingObject = Go("Loading");
@@ -93,7 +87,7 @@ public class ServiceTests
         InAppPurchaseController store = null;
         World.Load(() =>
         {
-            Saver();
+            GameScenes.Saver();
             store = World.Add<InAppPurchaseController>("Store", s =>
             {
                 s.ConnectionErrorText = Go("Error").Add<Text>();
@@ -121,7 +115,7 @@ public class ServiceTests
         UM_ReviewController.RequestCount = 0;
         void Menu()
         {
-            World.Load(() => { Saver(); World.Add<RateCondition>("Rate"); });
+            World.Load(() => { GameScenes.Saver(); World.Add<RateCondition>("Rate"); });
             World.Seconds(0.2f);
         }
         PlayerPrefs.SetInt("level-1", 1);

@@ -174,11 +174,7 @@ public class SignalRuleTests
         SignalCombo2 combo = null;
         void Scene() => World.Load(() =>
         {
-            World.Add<GameSaver>("Saver", s =>
-            {
-                s.Collectables = Resources.Load<CollectableData>("Items/CollectableData");
-                s.PuzzlesCollectables = Resources.Load<PuzzleCollection>("Items/PuzzleCollection");
-            });
+            GameScenes.Saver();
             World.PointerScene();
             var room = Build.Go("Puzzle");
             fragment = Build.Tappable<Fragment>("Fragment", room.transform, Vector3.zero, 0.3f);

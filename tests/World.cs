@@ -66,25 +66,5 @@ static class World
 
     public static readonly Vector2 Center = new Vector2(640, 360);
 
-    public static void Drag(Vector2 from, Vector2 to)
-    {
-        EngineHost.PointerDown(from);
-        EngineHost.Frame();
-        for (int i = 1; i <= 10; i++)
-        {
-            EngineHost.PointerDrag(Vector2.Lerp(from, to, i / 10f));
-            EngineHost.Frame();
-        }
-        EngineHost.PointerUp(to);
-        EngineHost.Frame();
-    }
-
-    public static void Tap(Vector3 world)
-    {
-        Vector2 p = UnityEngine.Camera.main.WorldToScreenPoint(world);
-        EngineHost.PointerDown(p);
-        EngineHost.Frame();
-        EngineHost.PointerUp(p);
-        EngineHost.Frame();
-    }
+    public static void Tap(Vector3 world) => PlayThrough.Tap(UnityEngine.Camera.main.WorldToScreenPoint(world));
 }
