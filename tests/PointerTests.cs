@@ -115,4 +115,28 @@ public class PointerTests
         World.Seconds(5.2f);
         Assert.False(breakable);
     }
+
+    [Fact]
+    public void TheRightMouseButtonOrbitsTheDevCameraAroundItsFrame()
+    {
+        World.Start();
+        MouseCamControl orbit = null;
+        World.Load(() => orbit = Camera("DevCamera").gameObject.Add<MouseCamControl>(m => { m.ContentFrame = Go("Frame"); m.m_dist = 2; }));
+        Assert.True(Vector3.Distance(new Vector3(0, 0, -2), orbit.transform.position) < 1e-4f);
+        EngineHost.Mouse(new Vector2(100, 100), 1, true);
+        EngineHost.Frame();
+        EngineHost.Mouse(new Vector2(190, 100), 1, true);
+        EngineHost.Frame();
+        Assert.True(Vector3.Distance(new Vector3(-2, 0, 0), orbit.transform.position) < 1e-3f);
+        Assert.True(Vector3.Distance(Vector3.right, orbit.transform.forward) < 1e-3f);
+        EngineHost.Mouse(new Vector2(190, 100), 1, false);
+        EngineHost.Frame();
+        EngineHost.Mouse(new Vector2(400, 100), 1, false);
+        EngineHost.Frame();
+        Assert.Equal(90, orbit.m_angles.x, 3);
+
+        World.Load(() => orbit = Go("Loose", null, new Vector3(0, 1.5f, 0)).Add<MouseCamControl>());
+        Assert.Equal(90, orbit.m_angles.y, 3);
+        Assert.Equal(1.5f, orbit.m_dist, 3);
+    }
 }

@@ -69,7 +69,6 @@ namespace UnityEngine.Experimental.XR
             return true;
         }
         public bool TryGetReferencePoint(TrackableId id, out ReferencePoint referencePoint) => m_points.TryGetValue(id, out referencePoint);
-        public bool TryRemoveReferencePoint(TrackableId id) => m_points.Remove(id);
     }
 }
 

@@ -22,7 +22,6 @@ namespace UnityEngine
     public static class AudioListener
     {
         public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 
     public class AudioReverbFilter : Behaviour
@@ -43,7 +42,6 @@ namespace UnityEngine
         public float panStereo;
         public float spatialBlend;
         public float dopplerLevel = 1f;
-        public float minDistance = 1f;
         public float maxDistance = 500f;
         public AudioRolloffMode rolloffMode;
         public int priority = 128;
@@ -64,12 +62,10 @@ namespace UnityEngine
             m_playedUntil = Time.time + Length(clip);
             played.Add(clip);
         }
-        public void PlayDelayed(float delay) { Play(); m_startTime += delay; m_playedUntil += delay; }
         public void PlayOneShot(AudioClip c) => PlayOneShot(c, 1f);
         public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null) played.Add(c); }
         public void Stop() => m_playedUntil = -1f;
         public void Pause() => m_playedUntil = -1f;
-        public void UnPause() => m_playedUntil = Time.time + Length(clip);
         void IEngineComponent.OnActivated() { if (playOnAwake && clip != null && enabled) Play(); }
         void IEngineComponent.OnDeactivated() => Stop();
     }
@@ -81,16 +77,12 @@ namespace UnityEngine
         readonly Dictionary<string, object> m_parameters = new Dictionary<string, object>();
         /// <summary>The triggers set, in order, for a reader to check.</summary>
         public readonly List<string> triggered = new List<string>();
-        public RuntimeAnimatorController runtimeAnimatorController;
         public float speed = 1f;
         public void SetTrigger(string name) { m_parameters[name] = true; triggered.Add(name); }
-        public void ResetTrigger(string name) => m_parameters.Remove(name);
         public void SetBool(string name, bool value) => m_parameters[name] = value;
         public bool GetBool(string name) => m_parameters.TryGetValue(name, out object v) && v is bool b && b;
         public void SetFloat(string name, float value) => m_parameters[name] = value;
         public float GetFloat(string name) => m_parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
-        public void SetInteger(string name, int value) => m_parameters[name] = value;
-        public int GetInteger(string name) => m_parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
         public void Play(string stateName) => triggered.Add(stateName);
         public void Play(string stateName, int layer, float normalizedTime) => triggered.Add(stateName);
     }
@@ -102,7 +94,6 @@ namespace UnityEngine
         public AnimationCurve() : this(new Keyframe[0]) { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
         public static AnimationCurve Linear(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
-        public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => Linear(t0, v0, t1, v1);
         public int length => keys.Length;
         /// <summary>Adds a key in time order; none is added where one already stands at that time.</summary>
         public int AddKey(float time, float value)

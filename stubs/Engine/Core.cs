@@ -17,14 +17,9 @@ namespace UnityEngine
         /// <summary>Inside FixedUpdate these are the fixed step's time and length, as the engine gives them.</summary>
         public static float time => s_inFixedStep ? s_fixedTime : s_time;
         public static float deltaTime => s_inFixedStep ? fixedDeltaTime : s_delta;
-        public static float smoothDeltaTime => s_delta;
         public static float unscaledTime => s_unscaledTime;
-        public static float unscaledDeltaTime => s_unscaledDelta;
-        public static float realtimeSinceStartup => s_unscaledTime;
-        public static float timeSinceLevelLoad => s_time;
         public static float fixedTime => s_fixedTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount => s_frame;
         internal static void Advance(float dt)
@@ -55,7 +50,6 @@ namespace UnityEngine
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public static class Input
@@ -64,20 +58,15 @@ namespace UnityEngine
         internal static Touch[] s_touches = new Touch[0];
         public static Vector3 mousePosition { get; internal set; }
         public static Vector2 mouseScrollDelta { get; internal set; }
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool touchSupported => true;
         public static bool GetKey(KeyCode k) => s_held.Contains(k);
         public static bool GetKeyDown(KeyCode k) => s_down.Contains(k);
         public static bool GetKeyUp(KeyCode k) => s_up.Contains(k);
-        public static bool GetMouseButton(int b) => GetKey(KeyCode.Mouse0 + b);
         public static bool GetMouseButtonDown(int b) => GetKeyDown(KeyCode.Mouse0 + b);
         public static bool GetMouseButtonUp(int b) => GetKeyUp(KeyCode.Mouse0 + b);
         public static bool anyKey => s_held.Count > 0;
-        public static bool anyKeyDown => s_down.Count > 0;
         public static int touchCount => s_touches.Length;
         public static Touch[] touches => s_touches.ToArray();
         public static Touch GetTouch(int index) => s_touches[index];
-        public static float GetAxis(string axisName) => 0f;
         internal static void SetKey(KeyCode k, bool down)
         {
             if (down && s_held.Add(k)) s_down.Add(k);
@@ -89,7 +78,6 @@ namespace UnityEngine
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
     public enum LogType { Error, Assert, Warning, Log, Exception }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -99,12 +87,8 @@ namespace UnityEngine
         public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.LinuxPlayer;
         public static bool isPlaying => true;
         public static bool isEditor => false;
-        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
         public static string version => "1.0";
         public static string persistentDataPath { get; internal set; } = Path.Combine(Path.GetTempPath(), "game-data");
-        public static string dataPath => AppContext.BaseDirectory;
-        public static int targetFrameRate { get; set; } = -1;
-        public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
         internal static bool s_quit;
         public static void Quit()
         {
@@ -132,19 +116,15 @@ namespace UnityEngine
         }
         public static void Log(object message) => Write(LogType.Log, message);
         public static void Log(object message, Object context) => Write(LogType.Log, message, context);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, message);
         public static void LogWarning(object message, Object context) => Write(LogType.Warning, message, context);
-        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
         public static void LogError(object message) => Write(LogType.Error, message);
         public static void LogError(object message, Object context) => Write(LogType.Error, message, context);
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void LogException(Exception e) => Write(LogType.Exception, e);
         public static void LogException(Exception e, Object context) => Write(LogType.Exception, e);
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
         public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0, bool depthTest = true) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0, bool depthTest = true) { }
         public static void Break() { }
     }
 
@@ -173,13 +153,9 @@ namespace UnityEngine
         static string Get(string key, char type) => Values.TryGetValue(key, out string v) && v.Length > 0 && v[0] == type ? v.Substring(1) : null;
         public static void SetInt(string key, int value) => Set(key, "i" + value);
         public static void SetFloat(string key, float value) => Set(key, "f" + value.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        public static void SetString(string key, string value) => Set(key, "s" + value);
         public static int GetInt(string key, int defaultValue = 0) => Get(key, 'i') is string s ? int.Parse(s) : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0) => Get(key, 'f') is string s ? float.Parse(s, System.Globalization.CultureInfo.InvariantCulture) : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Get(key, 's') ?? defaultValue;
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save()
         {
             Directory.CreateDirectory(Application.persistentDataPath);
@@ -211,10 +187,7 @@ namespace UnityEngine
         public static float Range(float min, float max) => min + (max - min) * value;
         public static int Range(int min, int max) => max <= min ? min : min + (int)(Next() % (uint)(max - min));
         public static Vector3 insideUnitSphere { get { Vector3 v; do v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1); return v; } }
-        public static Vector3 onUnitSphere { get { Vector3 v; do v = insideUnitSphere; while (v.sqrMagnitude < 1e-4f); return v.normalized; } }
-        public static Vector2 insideUnitCircle { get { Vector2 v; do v = new Vector2(Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1); return v; } }
         public static Quaternion rotation => Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f));
-        public static Color ColorHSV() => Color.HSVToRGB(value, value, value);
     }
 
     public class YieldInstruction { }

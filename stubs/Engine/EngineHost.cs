@@ -77,10 +77,10 @@ namespace UnityEngine
 
         public static void Key(KeyCode key, bool down) => Input.SetKey(key, down);
         public static void Touches(params Touch[] touches) => Input.s_touches = touches;
-        public static void Mouse(Vector2 position, bool down)
+        public static void Mouse(Vector2 position, int button, bool down)
         {
             Input.mousePosition = position;
-            Input.SetKey(KeyCode.Mouse0, down);
+            Input.SetKey(KeyCode.Mouse0 + button, down);
         }
     }
 }

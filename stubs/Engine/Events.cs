@@ -15,7 +15,6 @@ namespace UnityEngine.Events
     {
         readonly List<(Delegate call, bool persistent)> m_calls = new List<(Delegate, bool)>();
         public int GetPersistentEventCount() => m_calls.Count(c => c.persistent);
-        public void RemoveAllListeners() => m_calls.RemoveAll(c => !c.persistent);
         protected void Add(Delegate call, bool persistent) => m_calls.Add((call, persistent));
         protected void Remove(Delegate call) => m_calls.RemoveAll(c => c.call.Equals(call) && !c.persistent);
         protected void InvokeAll(params object[] args)

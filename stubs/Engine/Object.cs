@@ -9,9 +9,7 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideAndDontSave = 61 }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
     public class Object
     {
@@ -19,10 +17,8 @@ namespace UnityEngine
         readonly int m_id = ++s_nextId;
         internal bool m_destroyed;
         string m_name = "";
-        public HideFlags hideFlags;
 
         public virtual string name { get => m_name; set => m_name = value ?? ""; }
-        public int GetInstanceID() => m_id;
         internal static bool IsNull(Object o) => ReferenceEquals(o, null) || o.m_destroyed;
         public static implicit operator bool(Object o) => !IsNull(o);
         public static bool operator ==(Object a, Object b)
@@ -95,7 +91,6 @@ namespace UnityEngine
                 return m_activeSelf && !m_destroyed && (p == null ? m_scene != null && m_scene.isLoaded : p.gameObject.activeInHierarchy);
             }
         }
-        public bool isStatic { get; set; }
         public Scene scene => new Scene(transform.root.gameObject.m_scene);
 
         public void SetActive(bool value)
@@ -163,16 +158,6 @@ namespace UnityEngine
 
         public static GameObject Find(string name) => Engine.AllGameObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
         public static GameObject FindGameObjectWithTag(string t) => Engine.AllGameObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == t);
-        public static GameObject FindWithTag(string t) => FindGameObjectWithTag(t);
-        public static GameObject[] FindGameObjectsWithTag(string t) => Engine.AllGameObjects().Where(g => g.activeInHierarchy && g.tag == t).ToArray();
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            var go = new GameObject(type.ToString());
-            go.AddComponent<MeshFilter>().sharedMesh = new Mesh();
-            go.AddComponent<MeshRenderer>();
-            if (type == PrimitiveType.Sphere) go.AddComponent<SphereCollider>(); else go.AddComponent<BoxCollider>();
-            return go;
-        }
     }
 
     public class Component : Object
@@ -218,8 +203,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool m_awoken, m_live, m_started;
-        public bool useGUILayout = true;
-        public bool runInEditMode;
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
         public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
@@ -234,10 +217,7 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, c => c.m_methodName == methodName);
         public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
         public void Invoke(string methodName, float time) => Engine.StartCoroutine(this, Engine.Delayed(this, methodName, time, -1), "Invoke:" + methodName);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.StartCoroutine(this, Engine.Delayed(this, methodName, time, repeatRate), "Invoke:" + methodName);
         public void CancelInvoke() => Engine.StopCoroutines(this, c => c.m_methodName != null && c.m_methodName.StartsWith("Invoke:"));
         public void CancelInvoke(string methodName) => StopCoroutine("Invoke:" + methodName);
-        public bool IsInvoking(string methodName) => Engine.HasCoroutine(this, "Invoke:" + methodName);
-        public static void print(object message) => Debug.Log(message);
     }
 }

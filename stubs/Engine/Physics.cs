@@ -18,7 +18,6 @@ namespace UnityEngine
         public float distance { get; set; }
         public Collider collider { get; set; }
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public abstract class Collider : Component
@@ -103,7 +102,6 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh;
-        public bool convex;
         internal override Bounds LocalBounds => sharedMesh != null ? sharedMesh.bounds : GetComponent<MeshFilter>()?.sharedMesh?.bounds ?? new Bounds(Vector3.zero, Vector3.one);
     }
 
@@ -121,8 +119,6 @@ namespace UnityEngine
         public Rigidbody() { Physics.s_bodies.Add(this); }
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-        public void MovePosition(Vector3 p) => transform.position = p;
-        public void MoveRotation(Quaternion r) => transform.rotation = r;
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
             if (isKinematic) return;
@@ -134,7 +130,6 @@ namespace UnityEngine
                 case ForceMode.VelocityChange: velocity += force; break;
             }
         }
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => AddForce(transform.TransformDirection(force), mode);
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
         {
             if (isKinematic) return;
@@ -163,27 +158,17 @@ namespace UnityEngine
     public struct SoftJointLimit
     {
         public float limit { get; set; }
-        public float bounciness { get; set; }
-        public float contactDistance { get; set; }
     }
 
     public class Joint : Component
     {
-        public Rigidbody connectedBody { get; set; }
         public Vector3 axis { get; set; } = Vector3.right;
         public Vector3 anchor { get; set; }
     }
 
     public class ConfigurableJoint : Joint
     {
-        public ConfigurableJointMotion xMotion { get; set; } = ConfigurableJointMotion.Free;
-        public ConfigurableJointMotion yMotion { get; set; } = ConfigurableJointMotion.Free;
-        public ConfigurableJointMotion zMotion { get; set; } = ConfigurableJointMotion.Free;
-        public ConfigurableJointMotion angularXMotion { get; set; } = ConfigurableJointMotion.Free;
-        public ConfigurableJointMotion angularYMotion { get; set; } = ConfigurableJointMotion.Free;
-        public ConfigurableJointMotion angularZMotion { get; set; } = ConfigurableJointMotion.Free;
         public SoftJointLimit linearLimit { get; set; }
-        public Vector3 secondaryAxis { get; set; } = Vector3.up;
     }
 
     public static class Physics

@@ -12,13 +12,11 @@ namespace UnityEngine
 {
     public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
 
     public static class Screen
     {
         public static int width { get; set; } = 1280;
         public static int height { get; set; } = 720;
-        public static float dpi => 96f;
     }
 
     public class Camera : Behaviour
@@ -33,14 +31,12 @@ namespace UnityEngine
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public OpaqueSortMode opaqueSortMode;
         public RenderTexture targetTexture;
-        public int cullingMask = -1;
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
         public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
         public int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
         public float aspect => (float)pixelWidth / pixelHeight;
         public Matrix4x4 projectionMatrix => Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
         public Matrix4x4 worldToCameraMatrix => Matrix4x4.Scale(new Vector3(1, 1, -1)) * transform.worldToLocalMatrix;
-        public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
 
         public Ray ViewportPointToRay(Vector3 p)
         {
@@ -64,20 +60,16 @@ namespace UnityEngine
         }
         public Vector3 WorldToScreenPoint(Vector3 w) => ViewportToScreenPoint(WorldToViewportPoint(w));
         public void Render() { if (targetTexture != null) targetTexture.m_renderedBy = this; }
-        public bool TryGetCullingParameters(out object p) { p = null; return false; }
     }
 
     public class Shader : Object
     {
         internal static readonly Dictionary<string, object> s_globals = new Dictionary<string, object>();
         public static Shader Find(string name) => new Shader { name = name };
-        public static int PropertyToID(string name) => name.GetHashCode();
         public static void SetGlobalFloat(string name, float value) => s_globals[name] = value;
         public static void SetGlobalInt(string name, int value) => s_globals[name] = value;
         public static void SetGlobalVector(string name, Vector4 value) => s_globals[name] = value;
-        public static void SetGlobalColor(string name, Color value) => s_globals[name] = value;
         public static void SetGlobalMatrix(string name, Matrix4x4 value) => s_globals[name] = value;
-        public static float GetGlobalFloat(string name) => s_globals.TryGetValue(name, out object v) && v is float f ? f : 0f;
         public static Vector4 GetGlobalVector(string name) => s_globals.TryGetValue(name, out object v) && v is Vector4 f ? f : Vector4.zero;
         public static int GetGlobalInt(string name) => s_globals.TryGetValue(name, out object v) && v is int f ? f : 0;
     }
@@ -91,7 +83,6 @@ namespace UnityEngine
         public Material(Material source) { shader = source.shader; name = source.name; m_props = new Dictionary<string, object>(source.m_props); }
         internal Material() { }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         T Get<T>(string n, T d) => m_props.TryGetValue(n, out object v) && v is T t ? t : d;
         public bool HasProperty(string n) => m_props.ContainsKey(n);
         public void SetColor(string n, Color v) => m_props[n] = v;
@@ -104,9 +95,6 @@ namespace UnityEngine
         public Vector4 GetVector(string n) => Get(n, Vector4.zero);
         public void SetTexture(string n, Texture v) => m_props[n] = v;
         public Texture GetTexture(string n) => Get<Texture>(n, null);
-        public void EnableKeyword(string k) => m_props["keyword:" + k] = true;
-        public void DisableKeyword(string k) => m_props.Remove("keyword:" + k);
-        public bool IsKeywordEnabled(string k) => m_props.ContainsKey("keyword:" + k);
     }
 
     public sealed class MaterialPropertyBlock
@@ -119,7 +107,6 @@ namespace UnityEngine
         public float GetFloat(string n) => m_props.TryGetValue(n, out object v) && v is float f ? f : 0f;
         public Vector4 GetVector(string n) => m_props.TryGetValue(n, out object v) && v is Vector4 f ? f : Vector4.zero;
         public void Clear() => m_props.Clear();
-        public bool isEmpty => m_props.Count == 0;
     }
 
     public class Renderer : Component
@@ -129,10 +116,6 @@ namespace UnityEngine
         bool m_instanced;
         MaterialPropertyBlock m_block;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
-        public ShadowCastingMode shadowCastingMode = ShadowCastingMode.On;
-        public bool receiveShadows = true;
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
         public Bounds bounds
         {
             get
@@ -167,7 +150,6 @@ namespace UnityEngine
             dest.Clear();
             if (m_block != null) foreach (var kv in m_block.m_props) dest.m_props[kv.Key] = kv.Value;
         }
-        public bool HasPropertyBlock() => m_block != null;
     }
 
     public class MeshRenderer : Renderer { }
@@ -178,12 +160,9 @@ namespace UnityEngine
         Vector3[] m_positions = new Vector3[2];
         public float startWidth = 1f, endWidth = 1f;
         public Color startColor = Color.white, endColor = Color.white;
-        public bool useWorldSpace = true;
         public int positionCount { get => m_positions.Length; set => Array.Resize(ref m_positions, value); }
         public void SetPosition(int index, Vector3 position) => m_positions[index] = position;
-        public Vector3 GetPosition(int index) => m_positions[index];
         public void SetPositions(Vector3[] positions) => m_positions = positions.ToArray();
-        public int GetPositions(Vector3[] positions) { Array.Copy(m_positions, positions, Math.Min(positions.Length, m_positions.Length)); return m_positions.Length; }
     }
 
     public class Mesh : Object
@@ -195,10 +174,7 @@ namespace UnityEngine
         public int[] triangles = new int[0];
         public Bounds bounds;
         public Vector3[] vertices { get => m_vertices.ToArray(); set { m_vertices = value.ToArray(); RecalculateBounds(); } }
-        public int vertexCount => m_vertices.Length;
         public void Clear() { m_vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; }
-        public void SetVertices(List<Vector3> v) => vertices = v.ToArray();
-        public void SetTriangles(int[] t, int submesh) => triangles = t.ToArray();
         public void RecalculateBounds()
         {
             if (m_vertices.Length == 0) { bounds = default; return; }
@@ -206,8 +182,6 @@ namespace UnityEngine
             foreach (Vector3 v in m_vertices) b.Encapsulate(v);
             bounds = b;
         }
-        public void RecalculateNormals() => normals = m_vertices.Select(v => Vector3.up).ToArray();
-        public void RecalculateTangents() { }
         public void MarkDynamic() { }
     }
 
@@ -229,7 +203,6 @@ namespace UnityEngine
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; }
     }
 
     public class RenderTexture : Texture
@@ -238,9 +211,6 @@ namespace UnityEngine
         public static RenderTexture active { get; set; }
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public bool Create() => true;
-        public void Release() { }
-        public static RenderTexture GetTemporary(int width, int height, int depth = 0) => new RenderTexture(width, height, depth);
-        public static void ReleaseTemporary(RenderTexture rt) { }
     }
 
     public class Texture2D : Texture
@@ -253,11 +223,8 @@ namespace UnityEngine
             this.width = width; this.height = height; this.format = format;
             m_pixels = Enumerable.Repeat(Color.white, width * height).ToArray();
         }
-        public static Texture2D whiteTexture => new Texture2D(4, 4);
         public Color GetPixel(int x, int y) => m_pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) m_pixels[y * width + x] = c; }
-        public Color[] GetPixels() => m_pixels.ToArray();
-        public void SetPixels(Color[] colors) => m_pixels = colors.ToArray();
         public void Apply() { }
         public bool Resize(int w, int h) { width = w; height = h; m_pixels = new Color[w * h]; return true; }
         /// <summary>Reads the active render texture; with nothing drawn it holds the camera's background.</summary>
@@ -380,7 +347,6 @@ namespace UnityEngine
             public Vector3 velocity { get; set; }
             public float startSize { get; set; }
             public Color32 startColor { get; set; }
-            public float remainingLifetime { get; set; }
             public float startLifetime { get; set; }
         }
         public struct MinMaxCurve
@@ -399,17 +365,14 @@ namespace UnityEngine
         {
             public MinMaxCurve startSize { get; set; } = 1f;
             public MinMaxCurve startLifetime { get; set; } = 5f;
-            public MinMaxCurve startSpeed { get; set; } = 5f;
             public MinMaxGradient startColor { get; set; } = Color.white;
             public float duration { get; set; } = 5f;
             public bool loop { get; set; } = true;
             public bool playOnAwake { get; set; } = true;
-            public int maxParticles { get; set; } = 1000;
         }
         public class EmissionModule
         {
             public bool enabled { get; set; } = true;
-            public MinMaxCurve rateOverTime { get; set; } = 10f;
         }
         MainModule m_main = new MainModule();
         EmissionModule m_emission = new EmissionModule();
@@ -418,9 +381,6 @@ namespace UnityEngine
         public MainModule main => m_main;
         public EmissionModule emission => m_emission;
         public bool isPlaying => m_playing && gameObject.activeInHierarchy;
-        public bool isStopped => !m_playing;
-        public bool isEmitting => isPlaying;
-        public int particleCount => m_particles.Length;
         public void Play() => Play(true);
         public void Play(bool withChildren)
         {
@@ -438,7 +398,6 @@ namespace UnityEngine
         public void Emit(int count) { Array.Resize(ref m_particles, m_particles.Length + count); for (int i = m_particles.Length - count; i < m_particles.Length; i++) m_particles[i].position = transform.position; }
         public void SetParticles(Particle[] particles, int size) => m_particles = particles.Take(size).ToArray();
         public void SetParticles(Particle[] particles) => m_particles = particles.ToArray();
-        public int GetParticles(Particle[] particles) { int n = Math.Min(particles.Length, m_particles.Length); Array.Copy(m_particles, particles, n); return n; }
         void IEngineComponent.OnActivated() { if (m_main.playOnAwake) m_playing = true; }
         void IEngineComponent.OnDeactivated() { }
     }
@@ -460,8 +419,6 @@ namespace UnityEngine
                 new Plane(t.forward, p + t.forward * camera.nearClipPlane), new Plane(-t.forward, p + t.forward * camera.farClipPlane),
             };
         }
-        public static bool TestPlanesAABB(Plane[] planes, Bounds bounds) =>
-            planes.All(pl => pl.GetDistanceToPoint(bounds.center) + Vector3.Dot(bounds.extents, new Vector3(Mathf.Abs(pl.normal.x), Mathf.Abs(pl.normal.y), Mathf.Abs(pl.normal.z))) >= 0);
     }
 
     public sealed class LightProbes : Object
@@ -493,8 +450,6 @@ namespace UnityEngine
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawSphere(Vector3 center, float radius) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
-        public static void DrawCube(Vector3 center, Vector3 size) { }
     }
 
     public static class GUI
@@ -510,7 +465,6 @@ namespace UnityEngine
 namespace UnityEngine.Rendering
 {
     public enum OpaqueSortMode { Default, FrontToBack, NoDistanceSort }
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
 
     public struct SphericalHarmonicsL2
     {
@@ -521,6 +475,5 @@ namespace UnityEngine.Rendering
             set { if (m_coefficients == null) m_coefficients = new float[27]; m_coefficients[rgb * 9 + coefficient] = value; }
         }
         public void Clear() => m_coefficients = new float[27];
-        public void AddAmbientLight(Color c) { this[0, 0] += c.r; this[1, 0] += c.g; this[2, 0] += c.b; }
     }
 }

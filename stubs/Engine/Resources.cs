@@ -106,6 +106,5 @@ namespace UnityEngine
         }
 
         public static T[] FindObjectsOfTypeAll<T>() where T : Object => Engine.FindObjects(typeof(T), true).OfType<T>().ToArray();
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
     }
 }

@@ -31,7 +31,6 @@ namespace UnityEngine.SceneManagement
         public int buildIndex => m_data?.buildIndex ?? -1;
         public bool isLoaded => m_data != null && m_data.isLoaded;
         public int handle => m_data?.handle ?? 0;
-        public int rootCount => m_data?.roots.Count ?? 0;
         public bool IsValid() => m_data != null;
         public GameObject[] GetRootGameObjects() => m_data?.roots.Where(g => !g.m_destroyed).ToArray() ?? new GameObject[0];
         public static bool operator ==(Scene a, Scene b) => a.m_data == b.m_data;
@@ -52,7 +51,6 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene> sceneUnloaded;
 
         public static int sceneCount => s_loaded.Count;
-        public static int sceneCountInBuildSettings => s_buildOrder.Count;
         public static Scene GetActiveScene() => new Scene(s_active);
         public static bool SetActiveScene(Scene scene)
         {

@@ -8,8 +8,6 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
     public sealed class RectTransform : Transform
     {
         public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f);
@@ -37,16 +35,12 @@ namespace UnityEngine
     public sealed class Canvas : Behaviour
     {
         public int sortingOrder;
-        public RenderMode renderMode;
-        public Camera worldCamera;
-        public bool overrideSorting;
     }
 
     public sealed class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 }
 
@@ -58,8 +52,6 @@ namespace UnityEngine.UI
         public Color color = Color.white;
         public bool raycastTarget = true;
         public Material material;
-        public RectTransform rectTransform => transform as RectTransform;
-        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => color = new Color(color.r, color.g, color.b, alpha);
     }
 
     public abstract class MaskableGraphic : Graphic { }
@@ -69,8 +61,6 @@ namespace UnityEngine.UI
         public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite;
         public Type type;
-        public float fillAmount = 1f;
-        public bool preserveAspect;
     }
 
     public class RawImage : MaskableGraphic
@@ -88,7 +78,6 @@ namespace UnityEngine.UI
     public class Selectable : Behaviour
     {
         public bool interactable = true;
-        public Graphic targetGraphic;
         public bool IsInteractable() => interactable && isActiveAndEnabled;
     }
 
@@ -125,7 +114,6 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
-        public float normalizedValue { get => Mathf.InverseLerp(minValue, maxValue, value); set => this.value = Mathf.Lerp(minValue, maxValue, value); }
     }
 
     [RequireComponent(typeof(RectTransform))]
@@ -134,9 +122,6 @@ namespace UnityEngine.UI
         public RectTransform content;
         public RectTransform viewport;
         public bool horizontal = true, vertical = true;
-        public Vector2 normalizedPosition { get; set; }
-        public float horizontalNormalizedPosition { get; set; }
-        public float verticalNormalizedPosition { get; set; }
     }
 }
 
@@ -144,16 +129,11 @@ namespace TMPro
 {
     using UnityEngine;
     using UnityEngine.UI;
-    public enum TextAlignmentOptions { TopLeft = 257, Top = 258, Center = 514, Left = 513 }
-
     public abstract class TMP_Text : MaskableGraphic
     {
         public virtual string text { get; set; } = "";
         public float fontSize = 36f;
         public float alpha { get => color.a; set => color = new Color(color.r, color.g, color.b, value); }
-        public TextAlignmentOptions alignment = TextAlignmentOptions.TopLeft;
-        public int maxVisibleCharacters = 99999;
-        public void SetText(string value) => text = value;
     }
 
     public class TextMeshPro : TMP_Text { }
@@ -162,8 +142,6 @@ namespace TMPro
 
 namespace UnityEngine.EventSystems
 {
-    public enum PointerEventDataButton { Left, Right, Middle }
-
     public interface IEventSystemHandler { }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
@@ -201,7 +179,6 @@ namespace UnityEngine.EventSystems
         public bool eligibleForClick { get; set; }
         public GameObject pointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
-        public GameObject pointerEnter { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
         public RaycastResult pointerPressRaycast { get; set; }
     }
@@ -211,8 +188,6 @@ namespace UnityEngine.EventSystems
         static readonly Dictionary<int, PointerEventData> s_pointers = new Dictionary<int, PointerEventData>();
         public static EventSystem current => Object.FindObjectOfType<EventSystem>();
         public GameObject currentSelectedGameObject { get; private set; }
-        public bool alreadySelecting => false;
-        public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
         public bool IsPointerOverGameObject() => s_pointers.Count > 0 && s_pointers.Values.Any(p => p.pointerPress != null);
         public bool IsPointerOverGameObject(int pointerId) => s_pointers.TryGetValue(pointerId, out var p) && p.pointerPress != null;
 

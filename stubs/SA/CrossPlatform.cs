@@ -22,7 +22,6 @@ namespace SA.Foundation.Templates
         public SA_Result() { }
         public SA_Result(SA_Error error) { Error = error; }
         public bool IsSucceeded => Error == null;
-        public bool IsFailed => Error != null;
     }
 }
 
