@@ -16,6 +16,7 @@ public class PointerTests
         {
             World.PointerScene();
             tap = Tappable<InteractableTap>("Lever", null, Vector3.zero, 0.5f);
+            tap.gameObject.Add<GenericSounds>().AddClip(Clip("Click"));
             tap.OnPointerDownEvent.AddPersistentListener(() => down++);
             tap.OnPointerUpEvent.AddPersistentListener(() => up++);
         });
@@ -23,6 +24,7 @@ public class PointerTests
         EngineHost.PointerDown(World.Center);
         EngineHost.Frame();
         Assert.Equal((1, 0), (down, up));
+        Assert.True(tap.GenericSound.m_sequenceIsActive);
         EngineHost.PointerUp(World.Center);
         Assert.Equal((1, 1), (down, up));
 
