@@ -60,7 +60,7 @@ namespace UnityEngine
             try
             {
                 object result = m.Invoke(mb, m.GetParameters().Length == 0 ? null : new[] { arg });
-                if (result is IEnumerator routine && name != "StartCoroutine") StartCoroutine(mb, routine, null);
+                if (result is IEnumerator routine) StartCoroutine(mb, routine, null);
             }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
             return true;
