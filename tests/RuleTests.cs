@@ -130,4 +130,24 @@ public class RuleTests
         Assert.False(reader.HasPower);
         Assert.Equal("", found.text);
     }
+
+    [Fact]
+    public void StoredLightProbesAreWrittenBackIntoTheLightingOfALoadedLevel()
+    {
+        World.Start();
+        var baked = new UnityEngine.Rendering.SphericalHarmonicsL2[2];
+        baked[1][2, 8] = 0.5f;
+        ApplyLightProbes probes = null;
+        World.Load(() =>
+        {
+            LightmapSettings.lightProbes = new LightProbes { bakedProbes = new UnityEngine.Rendering.SphericalHarmonicsL2[2] };
+            probes = World.Add<ApplyLightProbes>("Probes");
+            probes.Set(baked);
+        });
+        Assert.Equal(18, probes.SH2.Length);
+        Assert.Equal(0.5f, probes.SH2[17].z);
+        probes.Apply();
+        Assert.Equal(0.5f, LightmapSettings.lightProbes.bakedProbes[1][2, 8]);
+        Assert.Equal(0f, LightmapSettings.lightProbes.bakedProbes[0][2, 8]);
+    }
 }

@@ -25,6 +25,7 @@ namespace UnityEngine
             Time.Reset();
             AudioListener.volume = 1f;
             Shader.s_globals.Clear();
+            LightmapSettings.lightProbes = null;
             Input.Reset();
             EventSystems.EventSystem.Reset();
             Log.Clear();
