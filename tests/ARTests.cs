@@ -16,6 +16,8 @@ public class ARTests
         public ARSessionAnchor Anchor;
         public ARTrackingUI Tracking;
         public GameObject Denied;
+        public ARFeatureMeter Meter;
+        public FeaturePoints Points;
     }
 
     static Scene Build()
@@ -50,6 +52,20 @@ public class ARTests
             u.m_ARPlacement = s.Placement;
             u.m_ARToggle = s.Toggle;
         });
+        s.Meter = World.Add<ARFeatureMeter>("Meter", m =>
+        {
+            m.m_placement = s.Placement;
+            m.m_bar = Go("Bar").Add<Slider>(b => b.maxValue = 2);
+            m.m_barHead = Go("Head").Add<Image>();
+            m.m_barTail = Go("Tail").Add<Image>();
+        });
+        s.Points = World.Add<FeaturePoints>("Points", p =>
+        {
+            p.FeaturePointManager = s.Placement.PointCloudManager;
+            p.pointCloudParticlePrefab = Resources.Load<ParticleSystem>("Effects/PointCloud");
+            p.m_CreateParticles = true;
+            p.maxPointsToShow = 10;
+        });
         s.Denied = Go("Denied");
         World.Add<ARSupportCheck>("SupportCheck", c => c.Denied = s.Denied);
         s.Tracking = World.Add<ARTrackingUI>("TrackingUI", t =>
@@ -71,7 +87,7 @@ public class ARTests
         World.Start();
         Scene s = null;
         World.Load(() => s = Build());
-        s.Toggle.PrepareAR();
+        World.Add<ARPuzzle>("Puzzle").StartARPuzzle();
         EngineHost.Frame();
         Assert.True(s.UI.m_ARPrepareUI.activeSelf);
         s.Toggle.EnableAR();
@@ -98,6 +114,10 @@ public class ARTests
         Assert.Equal(40, s.Placement.FeaturePointCount);
         Assert.True(s.UI.m_PlacementTrackingStrongUI.activeSelf);
         Assert.False(s.UI.m_PlacementTrackingWeakUI.activeSelf);
+        World.Seconds(1);
+        Assert.Equal(40f / 30f, s.Meter.m_bar.value, 1);
+        var cloud = Object.FindObjectsOfType<ParticleSystem>().Single(p => p.name.StartsWith("PointCloud"));
+        Assert.Equal(10, cloud.particleCount);
         Vector3 placed = s.Placement.ContentCube.transform.position;
         Assert.InRange(placed.z, 0.5f, 3f);
         Assert.InRange(placed.y, -1f, 1f);

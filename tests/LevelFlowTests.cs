@@ -40,10 +40,15 @@ public class LevelFlowTests
         Assert.False(EngineHost.QuitRequested);
 
         new GameObject("Back").AddComponent<AndroidBackButton>();
+        var close = new GameObject("Close").AddComponent<UnityEngine.UI.Button>();
+        int closed = 0;
+        close.onClick.AddPersistentListener(() => closed++);
+        close.gameObject.AddComponent<AndroidBack>();
         EngineHost.Frame();
         EngineHost.Key(KeyCode.Escape, true);
         EngineHost.Frame();
         Assert.True(EngineHost.QuitRequested);
+        Assert.Equal(1, closed);
     }
 
     [Fact]

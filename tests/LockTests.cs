@@ -187,4 +187,44 @@ public class LockTests
         Assert.Equal(NexusKrystal.NexusKrystalState.Cleansed, nexus.CurrentState);
         Assert.True(survey.activeSelf);
     }
+
+    [Fact]
+    public void IconsMatchAndResetAndASliderMovesItsReader()
+    {
+        World.Start();
+        IconReader icons = null;
+        InteractablePhys slider = null;
+        PhysLimitProgressReader reader = null;
+        int correct = 0, incorrect = 0;
+        var sprite = new Sprite();
+        World.Load(() =>
+        {
+            icons = World.Add<IconReader>("Icons", i =>
+            {
+                i.IconToRead = Go("Read").Add<SpriteRenderer>(r => r.sprite = sprite);
+                i.IconToMeasure = Go("Measure").Add<SpriteRenderer>();
+                i.CanReset = true;
+                i.ResetTime = 0.5f;
+            });
+            icons.OnCorrect.AddPersistentListener(() => correct++);
+            icons.OnIncorrect.AddPersistentListener(() => incorrect++);
+            var body = Go("Slider");
+            body.Add<Rigidbody>(r => r.useGravity = false);
+            body.Add<ConfigurableJoint>(j => j.linearLimit = new SoftJointLimit { limit = 0.5f });
+            slider = body.Add<InteractablePhys>(p => { p.m_EnableLimits = true; p.m_Type = InteractablePhys.Type.Linear; p.PrimaryLocalAxis = InteractablePhys.Axis.X; });
+            reader = World.Add<PhysLimitProgressReader>("Needle", r => { r.PhysToRead = slider; r.CurrentType = PhysLimitProgressReader.Type.Angular; });
+        });
+        icons.ReadEvent();
+        Assert.Equal(0, correct);
+        icons.IconToMeasure.sprite = sprite;
+        icons.ReadEvent();
+        Assert.Equal(1, correct);
+        World.Seconds(0.6f);
+        Assert.Equal(1, incorrect);
+
+        slider.transform.localPosition = new Vector3(0.25f, 0, 0);
+        World.Seconds(0.1f);
+        Assert.Equal(0.25f, slider.LimitsProgressValue, 3);
+        Assert.Equal(90, reader.transform.localEulerAngles.z, 1);
+    }
 }

@@ -163,3 +163,31 @@ public class MotionTests
         Assert.True(GameObject.Find("DebugOnly"));
     }
 }
+
+public class HelperTests
+{
+    [Fact]
+    public void ASplineMeshExtrudesARingPerPointAndParticlesGrowWithSpeed()
+    {
+        World.Start();
+        SplineMesh spline = null;
+        ParticleSizeBasedOnAngularVelocity particles = null;
+        World.Load(() =>
+        {
+            spline = Build.Go("Cable").Add<SplineMesh>(s => { s.m_sideCount = 3; s.m_points.AddRange(new[] { Vector3.zero, Vector3.up }); });
+            particles = Build.Go("Sparks").Add<ParticleSizeBasedOnAngularVelocity>(p => { p.MinSize = 0.05f; p.MaxSize = 0.5f; });
+        });
+        spline.Init();
+        Assert.Null(spline.GetComponent<MeshFilter>().sharedMesh);
+        spline.GenerateMesh(new[] { new System.Collections.Generic.List<Vector3> { Vector3.zero, new Vector3(0, 0.5f, 0) } });
+        Mesh mesh = spline.GetComponent<MeshFilter>().sharedMesh;
+        Assert.Equal(3 * 4, mesh.vertices.Length);
+        Assert.Equal(2 * 18, mesh.triangles.Length);
+
+        particles.transform.position = new Vector3(10, 0, 0);
+        EngineHost.Frame();
+        Assert.Equal(0.5f, particles.GetComponent<ParticleSystem>().main.startSize.constant);
+        EngineHost.Frame();
+        Assert.Equal(0.05f, particles.GetComponent<ParticleSystem>().main.startSize.constant);
+    }
+}

@@ -50,6 +50,9 @@ public class ServiceTests
         Assert.False(finish.GameFinishPanel.activeSelf);
         World.Tap(game.transform.position);
         Assert.True(finish.GameFinishPanel.activeSelf);
+        finish.LevelFinishSurveyPanel.SetActive(false);
+        new GameObject("Survey").AddComponent<FinishSurveyActivation>().StartSurvey();
+        Assert.True(finish.LevelFinishSurveyPanel.activeSelf);
     }
 
     [Fact]

@@ -347,6 +347,11 @@ namespace UnityEngine
             t.IsClass && !t.IsAbstract && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false)
             && !typeof(Delegate).IsAssignableFrom(t) && !typeof(IDictionary).IsAssignableFrom(t);
 
+        static bool IsCollection(Type t) => t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
+        static Type ElementType(Type t) => t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
+
+        /// <summary>Gives null serialized fields the serializer's empty values; nested collections
+        /// are not serialized and stay null.</summary>
         internal static void FillSerializedFields(object obj, int depth = 0)
         {
             if (depth > 7) return;
@@ -356,8 +361,7 @@ namespace UnityEngine
                 Type t = f.FieldType;
                 object v = null;
                 if (t == typeof(string)) v = "";
-                else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
-                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t);
+                else if (IsCollection(t)) { if (!IsCollection(ElementType(t))) v = t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : Activator.CreateInstance(t); }
                 else if (typeof(UnityEventBase).IsAssignableFrom(t) && !t.IsAbstract) v = Activator.CreateInstance(t);
                 else if (IsSerializableClass(t) && t.GetConstructor(Type.EmptyTypes) != null)
                 {

@@ -379,6 +379,7 @@ namespace UnityEngine
         Particle[] m_particles = new Particle[0];
         bool m_playing;
         public MainModule main => m_main;
+        public int particleCount => m_particles.Length;
         public EmissionModule emission => m_emission;
         public bool isPlaying => m_playing && gameObject.activeInHierarchy;
         public void Play() => Play(true);
