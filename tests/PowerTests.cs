@@ -131,6 +131,14 @@ public class PowerTests
     static T Node<T>(PowerSystem system, string name, float x, float y = 0) where T : PowerNode =>
         Go(name, system.transform, new Vector3(x, y, 0)).Add<T>();
 
+    /// <summary>A krystal with the body its prefab holds: the progress is its second material.</summary>
+    static PowerKrystal Krystal(PowerSystem system, float x)
+    {
+        var krystal = Node<PowerKrystal>(system, "Krystal", x);
+        Go("Body", krystal.transform).Add<MeshRenderer>(r => r.sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null) });
+        return krystal;
+    }
+
     static PowerSegment Wire(PowerNode a, PowerNode b, bool manual = false) =>
         Go(a.name + "-" + b.name, a.transform.parent).Add<PowerSegment>(w => { w.m_nodeA = a; w.m_nodeB = b; w.isManual = manual; });
 
@@ -176,8 +184,7 @@ public class PowerTests
         {
             Camera("Camera");
             var system = Go("Power").Add<PowerSystem>();
-            krystal = Node<PowerKrystal>(system, "Krystal", 0);
-            Go("Body", krystal.transform).Add<MeshRenderer>(r => r.sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null) });
+            krystal = Krystal(system, 0);
             feed = Wire(Node<PowerStart>(system, "Start", -1), krystal, true);
             feed.isFullyDrawn = true;
             finish = GameScenes.PowerFinish(system.transform, new Vector3(1, 0, 0));
@@ -236,8 +243,7 @@ public class PowerTests
             Camera("Camera");
             var system = Go("Power").Add<PowerSystem>();
             BeamEffects();
-            var krystal = Node<PowerKrystal>(system, "Krystal", 1);
-            Go("Body", krystal.transform).Add<MeshRenderer>(r => r.sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null) });
+            var krystal = Krystal(system, 1);
             krystal.m_currentCharge = 2;
             krystal.NeverDischarge = true;
             middle = Node<PowerNode>(system, "Middle", 0);

@@ -22,7 +22,7 @@ namespace UnityEngine
         public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type type)
         {
-            if (s_cache.TryGetValue(path, out Object cached) && type.IsInstanceOfType(cached)) return cached;
+            if (s_cache.TryGetValue(path, out Object cached) && AsType(cached, type) is Object found && type.IsInstanceOfType(found)) return found;
             string file = Path.Combine(Root, path + ".json");
             string name = Path.GetFileName(path);
             Object asset;
@@ -45,12 +45,16 @@ namespace UnityEngine
                 GameObject prefab = EngineHost.Prefab(name);
                 s_cache[path] = prefab;
                 build(prefab);
-                return type == typeof(GameObject) ? prefab : prefab.GetComponent(type);
+                return AsType(prefab, type);
             }
             asset = Placeholder(type, name);
             s_cache[path] = asset;
-            return asset;
+            return AsType(asset, type);
         }
+
+        /// <summary>A prefab is kept as its GameObject and handed out as the component asked for.</summary>
+        static Object AsType(Object asset, Type type) =>
+            asset is GameObject go && typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : asset;
 
         static Type FindType(string name) =>
             AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null);
@@ -59,7 +63,7 @@ namespace UnityEngine
         internal static Object Placeholder(Type type, string name)
         {
             if (type == typeof(GameObject)) return EngineHost.Prefab(name);
-            if (typeof(Component).IsAssignableFrom(type)) return EngineHost.Prefab(name).AddComponent(type);
+            if (typeof(Component).IsAssignableFrom(type)) return EngineHost.Prefab(name).AddComponent(type).gameObject;
             if (type == typeof(AudioClip)) return AudioClip.Create(name, 44100, 1, 44100, false);
             var asset = (Object)Activator.CreateInstance(type, true);
             asset.name = name;
