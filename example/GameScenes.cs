@@ -48,9 +48,11 @@ public static class GameScenes
     {
         Saver();
         var music = Go("GlobalMusic").Add<GlobalMusic>();
-        music.MenuMusic = Sounds("MenuMusic", music.transform, "Menu");
+        music.MenuMusic = Sounds("MenuMusic", music.transform);
+        music.MenuMusic.AddClip(Clip("Menu"), true);
+        music.MenuMusic.PlayOnAwake = true;
         music.ComicMusic = Sounds("ComicMusic", music.transform, "Comic");
-        music.GameplayMusic = Sounds("GameplayMusic", music.transform, "Gameplay");
+        music.ComicMusic.AudioToStopOnPlay = new List<GenericSounds> { music.MenuMusic };
         Go("EventSystem").Add<EventSystem>();
         Camera menuCamera = Camera("MenuCamera");
 
@@ -143,10 +145,13 @@ public static class GameScenes
         inventory.ContentCamera = camera;
         inventory.ContentFrame = frames;
         inventory.Inspector = inspect;
-        var slot = Button("Slot", canvas, new Vector2(-560, -280), new Vector2(120, 120), null);
-        slot.gameObject.Add<Animator>();
-        Ui<Image>("Icon", slot.transform, Vector2.zero, Vector2.zero).gameObject.SetActive(false);
-        inventory.m_Slots.Add(new InventoryPuzzle.Slot { icon = slot.GetComponent<Image>() });
+        for (int i = 0; i < 2; i++)
+        {
+            var slot = Button("Slot" + i, canvas, new Vector2(-560 + 140 * i, -280), new Vector2(120, 120), null);
+            slot.gameObject.Add<Animator>();
+            Ui<Image>("Icon", slot.transform, Vector2.zero, Vector2.zero).gameObject.SetActive(false);
+            inventory.m_Slots.Add(new InventoryPuzzle.Slot { icon = slot.GetComponent<Image>() });
+        }
         inventory.UseItemButton = Button("UseItem", canvas, new Vector2(560, -280), new Vector2(160, 120), inventory.UseItemInScene);
         Button("ZoomOut", canvas, new Vector2(560, 280), new Vector2(120, 120), frames.ZoomOutToRoomView);
         Go("InventoryBag").Add<InventoryBag>(b => b.ItemPivot = bagPivot);
@@ -156,9 +161,11 @@ public static class GameScenes
         finish.LevelFinishSurveyPanel = Panel("LevelFinishedSurvey", finish.transform);
         finish.GameFinishPanel = Panel("GameFinished", finish.transform);
 
+        var music = Go("GlobalMusic").Add<GlobalMusic>(m => m.GameplayMusic = Sounds("GameplayMusic", m.transform, "Gameplay"));
         var fade = Fade(canvas);
         Go("LevelStateManager").Add<LevelStateManager>(l =>
         {
+            l.LoadFinished.AddPersistentListener(music.PlayGameplayMusic);
             l.Fade = fade;
             l.m_ContentFrameManager = frames;
             l.m_navigator = navigator;

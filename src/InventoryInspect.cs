@@ -13,7 +13,7 @@ public class InventoryInspect : MonoBehaviour
     {
         if ( ItemInspected && ItemInspected != item )
         {
-            ItemInspected.gameObject.SetActive( false );
+            StopInspect( false );
         }
 
         ItemInspected = item;
@@ -36,13 +36,14 @@ public class InventoryInspect : MonoBehaviour
 
     /// <summary>
     /// After a use in the scene the item stays where its scene slot put it; otherwise it is put
-    /// away again as an inventory item.
+    /// away again as an inventory item, shown in its slot.
     /// </summary>
     public void StopInspect( bool usedInScene )
     {
         if ( ItemInspected && !usedInScene )
         {
             ItemInspected.gameObject.SetActive( false );
+            InventoryPuzzle.Instance.EnlargePuzzleSlot( ItemInspected );
         }
         ItemInspected = null;
     }

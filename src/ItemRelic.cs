@@ -56,5 +56,6 @@ public class ItemRelic : Item
     public override void BagOpenSetup( ItemCollectable collectable )
     {
         base.BagOpenSetup( collectable );
+        PlayRelicVoiceOver();
     }
 }

@@ -4,7 +4,8 @@ using UnityEngine.EventSystems;
 /// <summary>
 /// The scene's pointer input. A press goes to the Interactable under it; its drags go there too
 /// until the Interactable reports that the press has become a drag rather than a tap. That drag, or
-/// one that started on nothing, orbits the camera; two touches pinch.
+/// one that started on nothing, orbits the camera; two touches pinch. A tap on the item being
+/// inspected puts it away.
 /// </summary>
 public class ScenePointerHandler : MonoBehaviour, IPointerDownHandler, IDragHandler, IPointerUpHandler
 {
@@ -27,6 +28,14 @@ public class ScenePointerHandler : MonoBehaviour, IPointerDownHandler, IDragHand
         if ( Physics.Raycast( Camera.main.ScreenPointToRay( eventData.position ), out hit ) )
         {
             m_interactable = hit.collider.GetComponentInParent<Interactable>();
+        }
+
+        // A tap on the item being inspected puts it away into its slot instead of picking it again.
+        InventoryInspect inspector = InventoryPuzzle.Instance ? InventoryPuzzle.Instance.Inspector : null;
+        if ( m_interactable && inspector && m_interactable == inspector.ItemInspected )
+        {
+            inspector.StopInspect( false );
+            m_interactable = null;
         }
 
         if ( m_interactable )

@@ -23,9 +23,17 @@ public class ItemTests
         Assert.Equal(Quaternion.Euler(fuse.DefaultInspectAngles), fuse.transform.localRotation);
         Assert.Equal(1, PlayerPrefs.GetInt("level-1-fuse"));
         Assert.False(GameObject.Find("UseItem"));
+        var icon = inventory.m_Slots[0].icon.transform.GetChild(0).gameObject;
+        Assert.False(icon.activeSelf);
+
+        PlayThrough.TapObject("Fuse");
+        Assert.Null(inventory.m_Slots[1].item);
+        Assert.Null(inventory.Inspector.ItemInspected);
+        Assert.True(icon.activeSelf && !fuse.gameObject.activeSelf);
 
         PlayThrough.TakePortal("ToRoom1", "Room1");
         PlayThrough.TapObject("FuseBoxZoom");
+        PlayThrough.TapButton("Slot0");
         PlayThrough.TapButton("UseItem");
         var slot = PlayThrough.Find<ItemSceneSlot>();
         Assert.Same(fuse, slot.AttachedItem);
@@ -108,7 +116,6 @@ public class ItemTests
         bag.OpenBagItem(Collectable("Level1_Relic"));
         EngineHost.Frame();
         Assert.False(shown);
-        bag.ItemPivot.GetComponentInChildren<ItemRelic>().PlayRelicVoiceOver();
         World.Seconds(0.5f);
         Assert.Contains("Level1_Relic", relics.VoiceOverAudio.GetComponentsInChildren<AudioSource>()[0].clip.name);
         Assert.Equal(Collectable("Level1_Relic").NoteText, relics.Subtitles.FadeText.text);
