@@ -208,6 +208,8 @@ public class BeamFeedback : MonoBehaviour
         lineSettings.BeamLineEffectObject = Instantiate(linePrefab.gameObject, GetComponentInParent<PowerSystem>().transform);
         lineSettings.LineRend = lineSettings.BeamLineEffectObject.GetComponent<LineRenderer>();
         lineSettings.HitObject = hitObject;
+        lineSettings.StartPos = startPos;
+        lineSettings.HitPos = hitPos;
         // Starts as hitting so the first Update keeps the new line instead of destroying it.
         lineSettings.IsHitting = true;
 

@@ -47,8 +47,8 @@ public class NumberCodeReader : MonoBehaviour
     }
 
     /// <summary>
-    /// Disabling stops a running feedback routine before ResetCode, so input is reopened and the
-    /// code cleared on every enable.
+    /// Disabling stops a running feedback routine before ResetCode, so input is reopened, the
+    /// code cleared and the display colour reset on every enable.
     /// </summary>
     private void OnEnable()
     {
@@ -57,6 +57,7 @@ public class NumberCodeReader : MonoBehaviour
         CurrentCode = "";
         CurrentCodeDisplay.text = CurrentCode;
         m_canReceiveInput = true;
+        m_displayMaterial.SetColor("_Color", Color.cyan);
     }
 
     /// <summary>

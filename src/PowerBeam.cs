@@ -67,10 +67,11 @@ public class PowerBeam : PowerNode, IPowerConsumer
 	{
     }
            
-    void Raycast(Vector3 rayOrigin, Vector3 rayDir, bool gizmo=false)
+    void Raycast(Vector3 rayOrigin, Vector3 rayDir, bool gizmo=false, float travelledDist=0f)
 	{
-		// Gizmo rays use the full length. Game rays use only the animated length.
-		float  rayDist =  gizmo ? m_MaxBeamDist : m_animatedDist;
+		// Gizmo rays use the full length. Game rays use only the animated length. Each bounce gets
+		// what the earlier ones left of it.
+		float  rayDist =  (gizmo ? m_MaxBeamDist : m_animatedDist) - travelledDist;
 		RaycastHit hit;
 		if (Physics.Raycast(rayOrigin, rayDir, out hit, rayDist, m_BeamBlockingLayers))
 		{
@@ -96,7 +97,7 @@ public class PowerBeam : PowerNode, IPowerConsumer
 
                 //reflector
                 rayDir -=2*Vector3.Dot(rayDir, hit.normal) *hit.normal;
-				Raycast(hit.point, rayDir, gizmo);
+				Raycast(hit.point, rayDir, gizmo, travelledDist + hit.distance);
 			}
 			else if (hit.collider.GetComponentInParent<BeamBlock>())
 			{

@@ -229,7 +229,8 @@ public class PowerCanvas : Interactable
 				{
 					foreach (PowerSegment toSeedSegment in m_node.Segments)
 					{
-						if (toSeedSegment.GetOtherNode(m_node) == seedNode)
+						// Only manual segments not yet used in this drag can be drawn.
+						if (toSeedSegment.isManual && !m_segmentHistory.Contains(toSeedSegment) && toSeedSegment.GetOtherNode(m_node) == seedNode)
 						{
 							isSeedNodeNeighbour  =  true;
 							m_closestSegment     =  toSeedSegment;
@@ -319,8 +320,8 @@ public class PowerCanvas : Interactable
 			return;
 		}
 
-		// On release, the path commits only if the drag ended on an end point.
-		if (m_node.IsDrawEndPoint)
+		// On release, the path commits only if the drag ended on an end point other than its start.
+		if (m_node.IsDrawEndPoint && m_nodeHistory.Count > 0)
 		{
 			// We reached an endpoint
 			Complete();

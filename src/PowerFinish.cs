@@ -44,7 +44,7 @@ public class PowerFinish : PowerNode, IPowerConsumer
 	{
 		if (ChargeEffect && !ChargeEffect.isPlaying && transferredPower>0)
 		{
-			ChargeAudio.PlaySequence();
+			if (ChargeAudio) ChargeAudio.PlaySequence();
 			ChargeEffect.Play();
 		}
 		// Charge effects keep running for 0.1 s after the last power received.
@@ -103,8 +103,8 @@ public class PowerFinish : PowerNode, IPowerConsumer
 	{
 		if (m_powerReceiveTimer <= 0)
 		{
-			ChargeAudio.StopSequence();
-			ChargeEffect.Stop();
+			if (ChargeAudio) ChargeAudio.StopSequence();
+			if (ChargeEffect) ChargeEffect.Stop();
 		}
 		else
 		{
@@ -131,10 +131,10 @@ public class PowerFinish : PowerNode, IPowerConsumer
 			Finished = m_currentCharge == m_maxCharge || DevForceFinish;
 			if (Finished)
 			{
-				ChargeAudio.StopSequence();
-				FinishAudio.PlaySequence();
-				ChargeEffect.Stop();
-				FinishEffect.Play();
+				if (ChargeAudio) ChargeAudio.StopSequence();
+				if (FinishAudio) FinishAudio.PlaySequence();
+				if (ChargeEffect) ChargeEffect.Stop();
+				if (FinishEffect) FinishEffect.Play();
 
 				// If this machine is part of a Zoomable
 				Zoom zoomable = GetComponentInParent<Zoom>();
@@ -156,7 +156,7 @@ public class PowerFinish : PowerNode, IPowerConsumer
                 m_isFinished = true;
             }
 		}
-		else
+		else if (ChargeAudio)
 		{
 			ChargeAudio.StopSequence();
 		}

@@ -58,6 +58,7 @@ public class PowerKrystal : PowerNode, IPowerConsumer, IPowerProducer
             if (m_effectTimer < 0 && m_krystalFeedback)
             {
                 m_krystalFeedback.CreateKrystalFeedback();
+                m_effectTimer = m_effectDelayAfterRequestOfPower;
             }
         }
         // Running net of power in this frame; RequestPower subtracts from it.

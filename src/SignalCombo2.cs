@@ -63,7 +63,7 @@ public class SignalCombo2 : SignalSourceBase
 			SignalSource src = (SignalSource)source.Provider;
 			if (src == null)
 			{
-				src = source.Provider.GetComponent<PowerFinish>().m_SignalSource;
+				src = source.Provider.GetComponent<PowerFinish>() ? source.Provider.GetComponent<PowerFinish>().m_SignalSource : null;
 			}
 
 			if (src == null)
@@ -200,6 +200,10 @@ public class SignalCombo2 : SignalSourceBase
 				Debug.Log("TRYING TO SOLVE THE PUZZLES GODDAMNIT!");
 				foreach(Source source in m_sources)
 				{
+					if (source.Provider == null)
+					{
+						continue;
+					}
 					// hack to get components working with this socketed up to it
 					// basically if it is not already implementing the right interface
 					// we give that interface now and tell it that it should dev finish

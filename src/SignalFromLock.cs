@@ -21,11 +21,11 @@ public class SignalFromLock : SignalSourceBase
         if (KeyValueStr != "")
         {
             // Comma-separated list, for example "1,3.5" gives keys 1 and 3.5. Parsing uses the
-            // current culture and throws on a bad entry.
+            // invariant culture (a point for decimals) and throws on a bad entry.
             string[] values = KeyValueStr.Split(',');
             if (values.Length != 0)
             {
-                var floatValues = values.Select(x => System.Convert.ToSingle(x));
+                var floatValues = values.Select(x => System.Convert.ToSingle(x, System.Globalization.CultureInfo.InvariantCulture));
                 KeyValues = floatValues.ToList();
             }
         }

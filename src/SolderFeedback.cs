@@ -159,7 +159,7 @@ public class SolderFeedback : MonoBehaviour
 		// returns the start point.
 		if (point == endNode)
 		{
-			return startNode;
+			return endNode;
 		}
 
 		var diff = endNode - startNode;

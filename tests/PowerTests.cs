@@ -91,6 +91,36 @@ public class PowerTests
     }
 
     [Fact]
+    public void OnlyAManualSegmentDrawnToItsEndCommitsAndAReleaseShortOfItUndrawsIt()
+    {
+        World.Start();
+        PowerCanvas canvas = null;
+        World.Load(() => canvas = PuzzleScene().GetComponentInChildren<PowerCanvas>());
+        EngineHost.Frame(3);
+        var cam = UnityEngine.Camera.main;
+        Vector2 node = cam.WorldToScreenPoint(GameObject.Find("Node").transform.position);
+        EngineHost.PointerDown(node);
+        EngineHost.Frame();
+        EngineHost.PointerDrag(cam.WorldToScreenPoint(GameObject.Find("Start").transform.position));
+        EngineHost.Frame();
+        Assert.Null(canvas.m_node);
+        Assert.Equal(0, GameObject.Find("Wire").GetComponent<PowerSegment>().m_drawToFrac);
+
+        Vector2 partway = Vector2.Lerp(node, cam.WorldToScreenPoint(GameObject.Find("Finish").transform.position), 0.4f);
+        EngineHost.PointerUp(node);
+        EngineHost.PointerDown(node);
+        EngineHost.Frame();
+        EngineHost.PointerDrag(Vector2.Lerp(node, partway, 0.5f));
+        EngineHost.Frame();
+        EngineHost.PointerDrag(partway);
+        EngineHost.Frame();
+        EngineHost.PointerUp(partway);
+        EngineHost.Frame();
+        var path = GameObject.Find("Path").GetComponent<PowerSegment>();
+        Assert.Equal((0f, 0f, false), (path.m_drawFromFrac, path.m_drawToFrac, path.isFullyDrawn));
+    }
+
+    [Fact]
     public void J9_APoweredBeamReflectsOffAReflectorAndChargesTheFinishItHits()
     {
         World.Start();
@@ -107,6 +137,22 @@ public class PowerTests
         Assert.True(EngineHost.RunUntil(() => finish.Finished, 200));
         Assert.True(beam.m_animatedDist > 2);
         Assert.Equal(finish.gameObject, beam.m_hitObject);
+    }
+
+    [Fact]
+    public void ABeamBetweenTwoFacingReflectorsEndsAtItsLength()
+    {
+        World.Start();
+        PowerBeam beam = null;
+        World.Load(() =>
+        {
+            beam = Beam(Vector3.zero);
+            Tappable<BeamReflector>("Ahead", null, new Vector3(1, 0, 0), 0.2f);
+            Tappable<BeamReflector>("Behind", null, new Vector3(-1, 0, 0), 0.2f);
+        });
+        World.Seconds(6);
+        Assert.Equal(beam.m_MaxBeamDist, beam.m_animatedDist);
+        Assert.Equal(2, beam.GetComponent<BeamFeedback>().ReflectorHits.Count);
     }
 
     [Fact]
@@ -201,6 +247,23 @@ public class PowerTests
         World.Seconds(1.5f);
         Assert.Equal(0, krystal.m_currentCharge);
         Assert.True(finish.Finished);
+    }
+
+    [Fact]
+    public void AFinishWithoutChargeAndFinishEffectsStillFinishes()
+    {
+        World.Start();
+        PowerFinish finish = null;
+        World.Load(() =>
+        {
+            Camera("Camera");
+            var system = Go("Power").Add<PowerSystem>();
+            finish = Go("Finish", system.transform, new Vector3(1, 0, 0)).Add<PowerFinish>();
+            Go("Progress", finish.transform).Add<MeshRenderer>();
+            Wire(Node<PowerStart>(system, "Start", -1), finish);
+        });
+        Assert.True(EngineHost.RunUntil(() => finish.Finished, 200));
+        Assert.Equal(1f, finish.m_SignalSource.Value);
     }
 
     [Fact]

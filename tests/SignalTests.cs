@@ -75,13 +75,16 @@ public class SignalRuleTests
     {
         World.Start();
         SignalFromLock locked = null, fallback = null, open = null;
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
         World.Load(() =>
         {
-            locked = World.Add<SignalFromLock>("Locked", l => { l.Locked = true; l.KeyValueStr = "1,3"; });
+            locked = World.Add<SignalFromLock>("Locked", l => { l.Locked = true; l.KeyValueStr = "1,3.5"; });
             fallback = World.Add<SignalFromLock>("Fallback", l => l.Locked = true);
             open = World.Add<SignalFromLock>("Open");
         });
-        locked.TryKeyValue(3);
+        System.Globalization.CultureInfo.CurrentCulture = culture;
+        locked.TryKeyValue(3.5f);
         Assert.Equal(1f, locked.Value);
         locked.TryKeyValue(2);
         Assert.Equal(0f, locked.Value);
