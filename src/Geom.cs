@@ -24,10 +24,10 @@ public static class Geom {
     // Find where a ray intersects a plane
     public static float RayFracToPlane( Vector3 rayOrigin, Vector3 rayDir, Vector3 planePoint, Vector3 planeNormal ) {
         float t = Vector3.Dot( rayOrigin - planePoint, planeNormal );
-        // The absolute value treats the ray as heading toward the plane, so the sign of the result
-        // follows only which side of the normal the origin lies on. A ray parallel to the plane
-        // makes b zero. Example: origin (0,2,0), normal up and direction down gives 2.
-        float b = Mathf.Abs( Vector3.Dot( rayDir, -planeNormal ) );
+        // The result is negative when the ray points away from the plane, whichever way the normal
+        // faces. A ray parallel to the plane makes b zero. Example: origin (0,2,0), normal up and
+        // direction down gives 2.
+        float b = Vector3.Dot( rayDir, -planeNormal );
         return( t / b );
     }
 

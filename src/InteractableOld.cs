@@ -110,6 +110,7 @@ public class InteractableOld : SignalSourceBase
 	void RefreshValue( bool snappingEnabled )
 	{
 		m_closestValuePoint = null;
+		m_isSnapping = false;
 		if ( ValuePoints.Count == 0 )
 			return;
 
@@ -117,11 +118,12 @@ public class InteractableOld : SignalSourceBase
 		{
 			if ( valuePt.transform == null )
 				continue;
-			// Distance is measured only along the primary axis, so sideways offset of a value
-			// point is ignored.
+			// Distance is measured only along the primary axis, if one is set, so sideways offset of
+			// a value point is ignored.
 			Vector3 worldAxis = transform.TransformVector( PrimaryLocalAxis ).normalized;
 			Vector3 ptDiff = ( valuePt.transform.position - MeasurePoint.position );
-			ptDiff = Vector3.Dot( ptDiff, worldAxis ) * worldAxis;
+			if ( PrimaryLocalAxis.magnitude > 0.0f )
+				ptDiff = Vector3.Dot( ptDiff, worldAxis ) * worldAxis;
 			float dist = ptDiff.magnitude;
 			// Normalised to 0..1 inside the snap range; for example 0.01 m with SnapDistMax 0.02
 			// gives 0.5, and anything above 1 is out of range.

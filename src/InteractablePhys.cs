@@ -282,11 +282,12 @@ public class InteractablePhys : Interactable
             {
                 if ( IsLinear )
                 {
-                    // Puts the local position's component along the axis at exactly StartOffset
-                    // metres and leaves the other components unchanged.
+                    // Puts the local position's component along the axis, turned into the parent's
+                    // space, at exactly StartOffset metres and leaves the other components unchanged.
+                    Vector3 parentAxis = transform.localRotation * PrimaryLocalAxisVector;
                     transform.localPosition +=
-                        ( StartOffset - Vector3.Dot( transform.localPosition, PrimaryLocalAxisVector ) )
-                        * PrimaryLocalAxisVector;
+                        ( StartOffset - Vector3.Dot( transform.localPosition, parentAxis ) )
+                        * parentAxis;
                 }
                 else if ( IsAngular )
                 {
@@ -364,6 +365,7 @@ public class InteractablePhys : Interactable
         if ( m_sleeping ) return;
 
         m_closestValuePoint = null;
+        m_isSnapping = false;
         if ( ValuePoints.Count == 0 || MeasurePoint == null )
             return;
 

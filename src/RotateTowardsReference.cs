@@ -40,6 +40,9 @@ public class RotateTowardsReference : MonoBehaviour
 
                 if (RemoveTransformObjectWhenThere == true && Target.rotation == rotationDirection)
                 {
+                    // Settings run once more at rest, so the spin stops before the reference goes.
+                    m_oldRot = Target.rotation;
+                    MovementSettings();
                     CurrentRotTransform = null;
                     return;
                 }
@@ -56,6 +59,8 @@ public class RotateTowardsReference : MonoBehaviour
 
                 if (RemoveTransformObjectWhenThere == true && Target.position == CurrentPosTransform.position)
                 {
+                    m_oldPos = Target.position;
+                    MovementSettings();
                     CurrentPosTransform = null;
                 }
             }

@@ -73,6 +73,8 @@ public class DebugTests
         Assert.Equal(1f, Geom.PointDistToLine(Vector3.zero, Vector3.right * 2, new Vector3(1, 1, 0)), 4);
         Assert.Equal(0f, Geom.LineLineDist(new Vector3(-1, 0, 0), new Vector3(1, 0, 0), new Vector3(0, -1, 1), new Vector3(0, 1, 1), out float f0, out float f1) - 1, 4);
         Assert.Equal((0.5f, 0.5f), (f0, f1));
+        Geom.GetTriangleCoordsForRay(new Vector3(0.2f, 0.2f, 1), Vector3.back, Vector3.zero, Vector3.up, Vector3.right, out _, out float fromBehind);
+        Assert.Equal(1f, fromBehind, 4);
         labels.transform.rotation = Quaternion.Euler(0, 45, 0);
         Bounds box = Geom.GetAABB(labels.transform, new Bounds(Vector3.zero, Vector3.one));
         Assert.Equal(0.7071f, box.extents.x, 3);

@@ -112,6 +112,32 @@ public class LockTests
     }
 
     [Fact]
+    public void AMoverAwayFromEveryValuePointRestsAndATurnedSliderStartsAlongItsAxis()
+    {
+        World.Start();
+        InteractablePhys slider = null;
+        InteractableOld old = null;
+        World.Load(() =>
+        {
+            World.PointerScene();
+            slider = Dial("Slider", Vector3.zero, out _);
+            slider.transform.rotation = Quaternion.Euler(0, 0, 90);
+            slider.StartOffset = 0.2f;
+            old = Go("Old", null, new Vector3(0, 1, 0)).Add<Rigidbody>(r => r.useGravity = false).gameObject.Add<InteractableOld>();
+            old.MeasurePoint = old.transform;
+            old.ValuePoints.Add(new InteractableOld.ValuePoint { transform = Go("Near", null, new Vector3(0.01f, 1, 0)).transform });
+        });
+        EngineHost.Frame();
+        Assert.False(old.GetComponent<Rigidbody>().isKinematic);
+        old.ValuePoints[0].transform.position = new Vector3(0, 2, 0);
+        World.Seconds(0.5f);
+        Assert.True(Vector3.Distance(new Vector3(0, 0.2f, 0), slider.transform.position) < 1e-3f);
+        Assert.True(slider.GetComponent<Rigidbody>().isKinematic);
+        Assert.True(old.GetComponent<Rigidbody>().isKinematic);
+        Assert.Equal(old.m_SignalSource.m_DefaultValue, old.Value);
+    }
+
+    [Fact]
     public void DiscsInLineCompleteThePatternAfterTheySettle()
     {
         World.Start();

@@ -29,6 +29,8 @@ public class MotionTests
             looker = World.Add<LookAtTarget>("Looker", l => l.Target = target);
             spot = Go("Spot", null, new Vector3(0, 0, -4)).transform;
             turret = World.Add<RotateTowardsReference>("Turret", t => { t.Target = t.transform; t.CurrentRotTransform = spot; t.RotationSpeed = 90; t.RemoveTransformObjectWhenThere = true; });
+            turret.SpinAudio = Sounds("Spin", turret.transform, "Spin");
+            turret.TurnOffOnRotationObjects.Add(Go("Sight", turret.transform));
         });
         door.MoveToOffset();
         World.Seconds(0.6f);
@@ -44,6 +46,8 @@ public class MotionTests
         World.Seconds(1.5f);
         Near(Vector3.back, turret.transform.forward);
         Assert.Null(turret.CurrentRotTransform);
+        Assert.False(turret.SpinAudio.m_sequenceIsActive);
+        Assert.True(turret.TurnOffOnRotationObjects[0].activeSelf);
     }
 
     [Fact]

@@ -79,6 +79,21 @@ public class PointerTests
     }
 
     [Fact]
+    public void AHeldDragKeepsTheCameraAtItsHeightOffsetAboveTheOrbit()
+    {
+        World.Start();
+        ScenePointerHandler pointer = null;
+        World.Load(() => pointer = World.PointerScene());
+        World.Enter();
+        EngineHost.PointerDown(new Vector2(100, 100));
+        World.Seconds(3);
+        float low = UnityEngine.Camera.main.transform.position.y;
+        pointer.OrbitParams.m_HeightOffset += 0.2f;
+        World.Seconds(3);
+        Assert.Equal(low + 0.2f, UnityEngine.Camera.main.transform.position.y, 3);
+    }
+
+    [Fact]
     public void PressesPlayAmbientAnimationsShowHintsAndBreakObjects()
     {
         World.Start();
