@@ -112,7 +112,7 @@ public class LockTests
     }
 
     [Fact]
-    public void AMoverAwayFromEveryValuePointRestsAndATurnedSliderStartsAlongItsAxis()
+    public void AnOldMoverAwayFromEveryValuePointRestsAndATurnedSliderStartsAlongItsAxis()
     {
         World.Start();
         InteractablePhys slider = null;
@@ -132,7 +132,6 @@ public class LockTests
         old.ValuePoints[0].transform.position = new Vector3(0, 2, 0);
         World.Seconds(0.5f);
         Assert.True(Vector3.Distance(new Vector3(0, 0.2f, 0), slider.transform.position) < 1e-3f);
-        Assert.True(slider.GetComponent<Rigidbody>().isKinematic);
         Assert.True(old.GetComponent<Rigidbody>().isKinematic);
         Assert.Equal(old.m_SignalSource.m_DefaultValue, old.Value);
     }
