@@ -276,12 +276,16 @@ public class GenericSounds : MonoBehaviour
         }
         else if(PhysicalSpeedAffectsVolume)
         {
-            foreach (AudioSourceSettings source in m_activeSources)
+            foreach (AudioSourceSettings source in m_activeSources.ToArray())
             {
                 if(source.Source.volume == 0)
                 {
                     StopFromList(source);
-                    return;
+                }
+                else
+                {
+                    // Audible sources fade out and are stopped once silent.
+                    source.IsFadingOut = true;
                 }
             }
         }
@@ -344,6 +348,7 @@ public class GenericSounds : MonoBehaviour
         {
             source.pitch = 1.0f;
         }
+        m_lastClipPlayTimer /= source.pitch;
         source.rolloffMode = AudioRolloffMode.Linear;
         source.maxDistance = AudioClipList[m_currentSequenceIndex].RolloffDistance;
         if(source.maxDistance == 0.0f)
@@ -355,7 +360,7 @@ public class GenericSounds : MonoBehaviour
         audio.StartVolume = Volume;
         audio.Source = source;
         audio.IsFadingOut = false;
-        audio.TimeUntilFadeOut = clip.length - FadeOutTime;
+        audio.TimeUntilFadeOut = m_lastClipPlayTimer - FadeOutTime;
         m_activeSources.Add(audio);
         if (FadeIn)
         {

@@ -64,6 +64,28 @@ public class SoundTests
     }
 
     [Fact]
+    public void AStopWithSpeedVolumeFadesAudibleSourcesOutAndTheNextPlayStartsAgain()
+    {
+        World.Start();
+        GenericSounds sounds = null;
+        World.Load(() =>
+        {
+            var rock = Go("Rock");
+            rock.Add<Rigidbody>(r => { r.useGravity = false; r.velocity = Vector3.right; });
+            sounds = rock.Add<GenericSounds>(s => { s.AddClip(Clip("Rock"), true); s.PhysicalSpeedAffectsVolume = true; });
+        });
+        sounds.PlaySequence();
+        World.Seconds(0.5f);
+        Assert.True(sounds.m_activeSources[0].Source.volume > 0);
+        sounds.StopSequence();
+        World.Seconds(0.5f);
+        Assert.Equal("", Playing(sounds));
+        sounds.PlaySequence();
+        EngineHost.Frame();
+        Assert.Equal("Rock", Playing(sounds));
+    }
+
+    [Fact]
     public void MenuComicAndGameplayMusicSwitchAndOneShotsPlay()
     {
         World.Start();
@@ -127,6 +149,80 @@ public class SoundTests
         source._audioSource.StopImmediate(source);
         Assert.Equal(AntlerExtendedAudioSource.EmitterStates.Stopped, source.emitterState);
         Assert.False(source._audioSource.isPlaying);
+
+        source._audioSource.loop = true;
+        source.sequenceIndex = 1;
+        source._audioSource.PlayXAS(source);
+        Assert.Equal("B", source._audioSource.played.Last().name);
+        Assert.Equal("A", source._audioSource.clip.name);
+    }
+
+    static AntlerExtendedAudioSource Emitter(string name, Transform parent, AntlerExtendedAudioSource.TriggerBehaviours behaviour, System.Action<AntlerExtendedAudioSource> set)
+    {
+        var go = Go(name, parent);
+        go.tag = "ExtendedAudioSource";
+        go.Add<AudioSource>(a => a.playOnAwake = false);
+        return go.Add<AntlerExtendedAudioSource>(x =>
+        {
+            x.triggerBehaviour = behaviour;
+            x.audioClips.AddRange(new[] { Clip("A"), Clip("B") });
+            set(x);
+        });
+    }
+
+    [Fact]
+    public void AnExtendedSourceStopsWithoutAFadeAndKeepsItsVolumeRangeInDecibelsAfterOne()
+    {
+        World.Start();
+        AntlerExtendedAudioSource plain = null, faded = null;
+        World.Load(() =>
+        {
+            plain = Emitter("Plain", null, AntlerExtendedAudioSource.TriggerBehaviours.PlaySingleClip, x => { x.clipToPlay = Clip("A"); x.fadeOutRandMin = 0.2f; x.fadeOutRandMax = 0.5f; });
+            faded = Emitter("Faded", null, AntlerExtendedAudioSource.TriggerBehaviours.PlaySingleClip, x => { x.clipToPlay = Clip("A"); x.enableRandomisation = true; });
+            faded.GetComponent<AudioSource>().volume = 0.5f;
+        });
+        plain._audioSource.PlayXAS(plain);
+        plain._audioSource.StopAllowFadeOut(plain);
+        Assert.False(plain._audioSource.isPlaying);
+        Assert.Equal(AntlerExtendedAudioSource.EmitterStates.Stopped, plain.emitterState);
+
+        faded._audioSource.PlayXAS(faded);
+        faded._audioSource.StopAllowFadeOut(faded);
+        World.Seconds(0.5f);
+        Assert.Equal(-6, faded.randVolumeMax, 1);
+    }
+
+    [Fact]
+    public void ScatterAndBlendParentsSpawnTheirChildrenOnceAndScattererEmittersStop()
+    {
+        World.Start();
+        AntlerExtendedAudioSource root = null, scatter = null, blend = null;
+        World.Load(() =>
+        {
+            root = Emitter("Root", null, AntlerExtendedAudioSource.TriggerBehaviours.Scatter, x => { x.isParent = true; x.spawnOnAwake = true; });
+            root.GetComponent<AudioSource>().playOnAwake = true;
+            scatter = Emitter("Scatter", null, AntlerExtendedAudioSource.TriggerBehaviours.Scatter, x => { x.polyphony = 2; x.randScatterTimeMax = 0.2f; });
+            blend = Emitter("Blend", Go("Holder").transform, AntlerExtendedAudioSource.TriggerBehaviours.Blend, x => { });
+        });
+        Assert.NotEmpty(root._audioSource.played);
+        Assert.True(Vector3.Distance(Vector3.zero, root.transform.position) < 1.5f);
+        Assert.Equal(new[] { 0, 1 }, blend.blendTrackList.Select(t => t.blendTrackIndex));
+        Assert.Equal(0, blend._audioSource.volume);
+
+        var child = scatter.scattererList[0];
+        World.Seconds(1);
+        Assert.NotEmpty(child._audioSource.played);
+        child._audioSource.StopScattererEmitter(child);
+        World.Seconds(0.5f);
+        int played = child._audioSource.played.Count;
+        World.Seconds(2);
+        Assert.Equal(played, child._audioSource.played.Count);
+
+        scatter.gameObject.SetActive(false);
+        scatter.gameObject.SetActive(true);
+        EngineHost.Frame();
+        Assert.Equal(2, scatter.scattererList.Count);
+        Assert.Equal(2, scatter.transform.childCount);
     }
 
     [Fact]

@@ -143,7 +143,8 @@ namespace ZenbeZo.Audio
             if(gameObject.transform.parent == null)
             {
                 isParent = true;
-                for (int i = 0; i < polyphony; i++)
+                // Children already spawned by an earlier enable are kept.
+                for (int i = scattererList.Count; i < polyphony; i++)
                 {
                     GameObject newScatterer = Instantiate(gameObject, gameObject.transform, false);
                     AntlerExtendedAudioSource spawnedEmitter = newScatterer.GetComponent<AntlerExtendedAudioSource>();
@@ -164,9 +165,10 @@ namespace ZenbeZo.Audio
             else if (gameObject.transform.parent.tag != "ExtendedAudioSource")
             {
                 isParent = true;
-                for (int i = 0; i < polyphony; i++)
+                for (int i = scattererList.Count; i < polyphony; i++)
                 {
                     GameObject newScatterer = Instantiate(gameObject, gameObject.transform, false);
+                    newScatterer.GetComponent<AntlerExtendedAudioSource>().isParent = false;
                     scattererList.Add(newScatterer.GetComponent<AntlerExtendedAudioSource>());
                 }
             }
@@ -189,9 +191,8 @@ namespace ZenbeZo.Audio
             if(spawnDistance > 0)
             {
                 // The offset is a square of side 2 * spawnDistance in the XZ plane, centred on the
-                // parent; height is kept. This needs a parent transform and fails on a root
-                // object.
-                Vector3 newPos = gameObject.transform.parent.position;
+                // parent, or on this object at the root; height is kept.
+                Vector3 newPos = gameObject.transform.parent ? gameObject.transform.parent.position : gameObject.transform.position;
                 newPos.x = newPos.x + Random.Range(-spawnDistance, spawnDistance);
                 newPos.z = newPos.z + Random.Range(-spawnDistance, spawnDistance);
                 _audioSource.gameObject.transform.position = new Vector3(newPos.x, newPos.y, newPos.z);
@@ -212,14 +213,12 @@ namespace ZenbeZo.Audio
             {
                 isParent = true;
                 _audioSource.clip = audioClips[0];
-                for (int i = 0; i < audioClips.Count; i++)
+                for (int i = blendTrackList.Count; i < audioClips.Count; i++)
                 {
                     GameObject newBlendTrack = Instantiate(gameObject, gameObject.transform, false);
                     AntlerExtendedAudioSource spawnedEmitter = newBlendTrack.GetComponent<AntlerExtendedAudioSource>();
                     blendTrackList.Add(spawnedEmitter);
                     _audioSource.volume = 0f;
-                    // blendTrackIndex is set only on this branch; tracks built under an untagged
-                    // parent keep the default of 0.
                     blendTrackList[i].blendTrackIndex = i;
                     spawnedEmitter._audioSource.clip = audioClips[i];
                 }
@@ -236,11 +235,13 @@ namespace ZenbeZo.Audio
             {
                 isParent = true;
                 _audioSource.clip = audioClips[0];
-                for (int i = 0; i < audioClips.Count; i++)
+                for (int i = blendTrackList.Count; i < audioClips.Count; i++)
                 {
                     GameObject newBlendTrack = Instantiate(gameObject, gameObject.transform, false);
                     AntlerExtendedAudioSource spawnedEmitter = newBlendTrack.GetComponent<AntlerExtendedAudioSource>();
                     blendTrackList.Add(spawnedEmitter);
+                    _audioSource.volume = 0f;
+                    blendTrackList[i].blendTrackIndex = i;
                     blendTrackList[i]._audioSource.clip = audioClips[i];
                 }
             }
@@ -496,7 +497,7 @@ namespace ZenbeZo.Audio
             _extendedSource.emitterState = EmitterStates.Stopped;
             _extendedSource.initFade = true;
             fadeVolume = startVolume;
-            _extendedSource.randVolumeMax = startVolume;
+            _extendedSource.randVolumeMax = _audioSource.LinearVolumeToDecibel(startVolume);
 
             /* Reset volume of AudioSource back to starting volume.
              * This will only work after a yield return new WaitForEndOfFrame(), else a 0dB version of Random.Range volume will be returned.
@@ -525,7 +526,7 @@ namespace ZenbeZo.Audio
             _extendedSource.emitterState = EmitterStates.Stopped;
             _extendedSource.initFade = true;
             fadeVolume = startVolume;
-            _extendedSource.randVolumeMax = startVolume;
+            _extendedSource.randVolumeMax = _audioSource.LinearVolumeToDecibel(startVolume);
 
             /* Reset volume of AudioSource back to starting volume if Transition/PlayEffects extension methods are used.
              * Scatterer Emitters should keep their low volume randomized signature.
@@ -596,9 +597,8 @@ namespace ZenbeZo.Audio
             // Callback invoked when reaching the end of the playing clip
             if(_extendedSource._audioSource.clip != null)
             {
-                // The countdown uses clip length at normal speed and ignores pitch, so with a
-                // pitch other than 1 the end callback fires off the real end of the clip.
-                _extendedSource.timeToPlay = _extendedSource._audioSource.clip.length;
+                // The countdown is the clip length divided by the absolute pitch, as in Update.
+                _extendedSource.timeToPlay = _extendedSource._audioSource.clip.length / Mathf.Abs(_extendedSource._audioSource.pitch);
                 while (_extendedSource.timeToPlay > 0)
                 {
                     _extendedSource.timeToPlay -= Time.deltaTime;

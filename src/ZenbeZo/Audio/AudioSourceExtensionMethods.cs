@@ -85,10 +85,10 @@ namespace ZenbeZo.Audio
                 _audioSource.Play();
                 
                     // With looping on, the clip is swapped right after Play for the next sequence
-                    // entry, which the index now points to.
+                    // entry, which the index now points to, wrapped to the first after the last.
                     if (_audioSource.loop)
                     {
-                        int loopedSequenceIndex = _audioSource.GetEmitterSequenceIndex(_ExtendedSource);
+                        int loopedSequenceIndex = _audioSource.GetEmitterSequenceIndex(_ExtendedSource) % _ExtendedSource.audioClips.Count;
                         _audioSource.clip = _ExtendedSource.audioClips[loopedSequenceIndex];
                     }
 
@@ -289,6 +289,10 @@ namespace ZenbeZo.Audio
                         _ExtendedSource.emitterState = AntlerExtendedAudioSource.EmitterStates.Stopping;
                         _ExtendedSource.StartCoroutine(AntlerExtendedAudioSource.SmoothFadeOut(_audioSource, _ExtendedSource, _ExtendedSource.fadeOutRandMin, _ExtendedSource.fadeOutRandMax));
                     }
+                    else
+                    {
+                        _audioSource.StopImmediate(_ExtendedSource);
+                    }
                     // Arms the next PlayXAS call to run its fade-in or state change again.
                     _ExtendedSource.initFade = true;
             }
@@ -311,18 +315,21 @@ namespace ZenbeZo.Audio
         }
 
         /// <summary>
-        /// StopCoroutine by name only stops coroutines that were started by name; the position
-        /// reset always happens.
+        /// StopCoroutine by name only stops coroutines that were started by name; a spawner started
+        /// from an enumerator ends on the Stopped state after its current wait. The position reset
+        /// always happens.
         /// </summary>
         public static void StopScattererEmitter(this AudioSource _audioSource, AntlerExtendedAudioSource _ExtendedSource, GameObject parent)
         {
             _ExtendedSource.StopCoroutine("ScattererEmitterSpawner");
+            _ExtendedSource.emitterState = AntlerExtendedAudioSource.EmitterStates.Stopped;
             _ExtendedSource.transform.position = parent.transform.position; //Resets the emitter to the source object after the scatterer was triggered
         }
 
         public static void StopScattererEmitter(this AudioSource _audioSource, AntlerExtendedAudioSource _ExtendedSource)
         {
             _ExtendedSource.StopCoroutine("ScattererEmitterSpawner");
+            _ExtendedSource.emitterState = AntlerExtendedAudioSource.EmitterStates.Stopped;
         }
 
         
