@@ -66,12 +66,14 @@ public class ApplyLightProbes : MonoBehaviour
         if (LightmapSettings.lightProbes == null)
         {
             Debug.LogWarning("No light probes 1");
+            SceneManager.SetActiveScene(activeScene);
+            return;
         }
         if (LightmapSettings.lightProbes.bakedProbes == null)
         {
             Debug.LogWarning("No light probes 2");
         }
-        if (LightmapSettings.lightProbes.bakedProbes.Length == 0)
+        else if (LightmapSettings.lightProbes.bakedProbes.Length == 0)
         {
             Debug.LogWarning("No light probes 3");
         }

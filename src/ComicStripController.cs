@@ -160,11 +160,12 @@ public class ComicStripController : MonoBehaviour
 
     private void NextImage()
     {
-        // Resetting the index lets the next comic start at its first panel.
+        // Resetting the index and panel lets the next comic start at its first panel.
         if(m_currentComicIndex >= ActiveComic.Comic.Count)
         {
             CompletedComic();
             m_currentComicIndex = 0;
+            ActiveComicImage = null;
             return;
         }            
 

@@ -19,9 +19,9 @@ public class ContentFrameManager : MonoBehaviour
         if (m_curRoom)
         {
             parms.Add("RoomName", m_curRoom.gameObject.name);
-            parms.Add("TimeSinceRoomEnter", m_curRoom.TimeSinceEnter.ToString("0.0"));
+            parms.Add("TimeSinceRoomEnter", m_curRoom.TimeSinceEnter.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture));
         }
-        parms.Add("TimeSinceLevelStart", LevelStateManager.TimeSinceLevelStart.ToString("0.0"));
+        parms.Add("TimeSinceLevelStart", LevelStateManager.TimeSinceLevelStart.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture));
 
         return parms;
     }
@@ -76,7 +76,7 @@ public class ContentFrameManager : MonoBehaviour
         }
     }
     /// <summary>
-    /// The list is never cleared here, so a zoom stays listed after it is shown again.
+    /// The list is cleared once its zooms are shown again.
     /// </summary>
     public void EnableZooms()
     {
@@ -84,6 +84,7 @@ public class ContentFrameManager : MonoBehaviour
         {
             tmpZoom.gameObject.SetActive(true);
         }
+        m_disabledZooms.Clear();
     }
     /// <summary>
     /// A portal whose nearest parent zoom is the current zoom stays usable; when not zoomed,
@@ -114,6 +115,7 @@ public class ContentFrameManager : MonoBehaviour
         {
             tmpPortal.gameObject.SetActive(true);
         }
+        m_disabledPortals.Clear();
     }
 
     /// <summary>

@@ -123,13 +123,14 @@ public class DebugDots : MonoBehaviour
         m_uv[m_dotCount * 4 + 2] = new Vector2(0.0f, 1.0f);
         m_uv[m_dotCount * 4 + 3] = new Vector2(1.0f, 1.0f);
 
-        // Two triangles per quad, 0-2-1 and 1-2-3, over the four corners added above.
+        // Two triangles per quad, 0-1-2 and 1-3-2, clockwise as the camera sees them, over the
+        // four corners added above.
         m_index[m_dotCount * 6 + 0] = m_dotCount * 4;
-        m_index[m_dotCount * 6 + 1] = m_dotCount * 4 + 2;
-        m_index[m_dotCount * 6 + 2] = m_dotCount * 4 + 1;
+        m_index[m_dotCount * 6 + 1] = m_dotCount * 4 + 1;
+        m_index[m_dotCount * 6 + 2] = m_dotCount * 4 + 2;
         m_index[m_dotCount * 6 + 3] = m_dotCount * 4 + 1;
-        m_index[m_dotCount * 6 + 4] = m_dotCount * 4 + 2;
-        m_index[m_dotCount * 6 + 5] = m_dotCount * 4 + 3;
+        m_index[m_dotCount * 6 + 4] = m_dotCount * 4 + 3;
+        m_index[m_dotCount * 6 + 5] = m_dotCount * 4 + 2;
 
         m_dotCount += 1;
     }

@@ -11,6 +11,8 @@ public class DebugLogOnScreen : MonoBehaviour
     public int MaxLineCount = 30;
 
     List<string> m_logText;
+    // Time.time may only be read on the main thread, so Update keeps a copy for the log handler.
+    float m_time;
 
     public string[] IgnoreFilter;
     public string[] FocusFilter;
@@ -42,6 +44,10 @@ public class DebugLogOnScreen : MonoBehaviour
         {
             Detach();
         }
+    }
+    void OnDestroy()
+    {
+        Detach();
     }
     /// <summary>
     /// The log buffer is rebuilt on every attach, so earlier lines are lost after a re-enable.
@@ -89,26 +95,34 @@ public class DebugLogOnScreen : MonoBehaviour
         {
             if (logString.Contains(hilitePattern))
             {
-                // Each matching pattern adds another color tag at the front of the line.
-                logString = "<color=yellow>" + logString;
+                // The first matching pattern wraps the line in one color tag.
+                logString = "<color=yellow>" + logString + "</color>";
+                break;
             }
         }
 
         // Old lines are removed first to keep room for the new one, e.g. with a limit of 30, 30
-        // stored lines become 29 before the add.
-        while (m_logText.Count >= MaxLineCount)
+        // stored lines become 29 before the add. The lock keeps Update from reading meanwhile.
+        lock (m_logText)
         {
-            m_logText.RemoveAt(0);
+            while (m_logText.Count >= MaxLineCount)
+            {
+                m_logText.RemoveAt(0);
+            }
+            m_logText.Add("[" + m_time.ToString("00.00") + "] " + logString + "\n\r");
         }
-        m_logText.Add("[" + Time.time.ToString("00.00") + "] " + logString + "\n\r");
     }
 
     private void Update()
     {
         string txt = "";
-        foreach (string s in m_logText)
+        m_time = Time.time;
+        lock (m_logText)
         {
-            txt = txt + s;
+            foreach (string s in m_logText)
+            {
+                txt = txt + s;
+            }
         }
         Target.text = txt;
     }

@@ -296,8 +296,7 @@ public class InventoryPuzzle : MonoBehaviour
                 else return 0;                      // a and b match, idc
             } );
 
-            // Picks the closest slot with nothing attached; if every slot is full the previous
-            // target stays set.
+            // Picks the closest slot with nothing attached; if every slot is full none is targeted.
             foreach ( var slot in slots )
             {
                 if ( slot.AttachedItem == null )
@@ -306,6 +305,7 @@ public class InventoryPuzzle : MonoBehaviour
                     return;
                 }
             }
+            m_targetSceneSlot = null;
         }
         else
         {

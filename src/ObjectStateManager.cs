@@ -146,7 +146,8 @@ public class ObjectStateManager : MonoBehaviour
 
     void PopState()
     {
-        m_stateHistory.RemoveAt(m_stateHistory.Count - 1);
+        if (m_stateHistory.Count > 0)
+            m_stateHistory.RemoveAt(m_stateHistory.Count - 1);
         NotifyStateChange(BuildStatePath());
     }
 

@@ -242,7 +242,10 @@ public class Portal : Interactable
     /// </summary>
     IEnumerator NavigateOut()
     {
-        StartCoroutine(NovaWalkOutRoutine());
+        if (Nova)
+        {
+            StartCoroutine(NovaWalkOutRoutine());
+        }
 
         // Start portal exit routine. 
         if (GlobalSounds.Instance)

@@ -567,6 +567,7 @@ public class PhotoCreator : MonoBehaviour
         Destroy(rt);
         
         byte[] bytes = screenShot.EncodeToPNG();
+        Destroy(screenShot);
 
         // The file is named after the first photo collectable not yet picked, searching levels in
         // list order. When every one is picked, nothing is written.

@@ -31,7 +31,7 @@ public class DebugTests
         Debug.Log("noise");
         GameObject.Find("Watched").SetActive(false);
         EngineHost.Frame();
-        Assert.Contains("<color=yellow>Saved: level-1", log.text);
+        Assert.Contains("<color=yellow>Saved: level-1</color>", log.text);
         Assert.Contains("[OnEnableDebug]Watched was disabled", log.text);
         Assert.DoesNotContain("noise", log.text);
 
@@ -67,7 +67,9 @@ public class DebugTests
         EngineHost.Frame();
         Assert.Equal(12, lines.GetComponent<MeshFilter>().sharedMesh.triangles.Length);
         Assert.Contains(Color.green, lines.GetComponent<MeshFilter>().sharedMesh.colors);
-        Assert.NotEmpty(dots.GetComponent<MeshFilter>().sharedMesh.triangles);
+        Mesh dot = dots.GetComponent<MeshFilter>().sharedMesh;
+        Vector3 a = dot.vertices[dot.triangles[0]], b = dot.vertices[dot.triangles[1]], c = dot.vertices[dot.triangles[2]];
+        Assert.True(Vector3.Dot(Vector3.Cross(b - a, c - a), UnityEngine.Camera.main.transform.position - a) > 0);
         Assert.Equal("Hello", labels.transform.Find("Label").GetComponent<TextMesh>().text);
 
         Assert.Equal(1f, Geom.PointDistToLine(Vector3.zero, Vector3.right * 2, new Vector3(1, 1, 0)), 4);

@@ -59,6 +59,17 @@ public class ItemTests
 
         inventory.TapItemSlot(0);
         Assert.True(inventory.m_Slots[0].item.gameObject.activeSelf);
+
+        var frames = PlayThrough.Find<ContentFrameManager>();
+        var full = Tappable<Zoom>("FullZoom", frames.m_curRoom.transform, new Vector3(-0.3f, 0.35f, 0.3f), 0.2f);
+        full.ContentFrame = Frame("FullFrame", full.transform, new Vector3(0, 0, -0.3f));
+        Go("TakenSlot", full.transform).Add<ItemSceneSlot>(s => { s.RequiredItemName = "Fuse"; s.AttachedItem = inventory.m_Slots[0].item; });
+        frames.ZoomInto(GameObject.Find("FuseBoxZoom").GetComponent<Zoom>());
+        EngineHost.Frame();
+        Assert.True(GameObject.Find("UseItem"));
+        frames.ZoomInto(full);
+        EngineHost.Frame();
+        Assert.False(GameObject.Find("UseItem"));
         inventory.Inspector.StopInspect(false);
         Assert.False(inventory.m_Slots[0].item.gameObject.activeSelf);
     }

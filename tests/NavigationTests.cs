@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -10,6 +11,7 @@ public class NavigationTests
         PlayThrough.StartLevel();
         var frames = PlayThrough.Find<ContentFrameManager>();
         var room1 = PlayThrough.Find<Room>();
+        Resources.FindObjectsOfTypeAll<Portal>().First(p => p.name == "ToRoom1").Nova = null;
         Assert.Equal(room1.ContentFrame.transform.TransformPoint(new Vector3(0, .5f, -1.1f)), Camera.main.transform.position);
 
         PlayThrough.TapObject("ToRoom2");
@@ -19,6 +21,7 @@ public class NavigationTests
         Assert.False(room1.gameObject.activeSelf);
         Assert.True(EngineHost.RunUntil(() => fade.IsClear, 90));
         PlayThrough.TakePortal("ToRoom1", "Room1");
+        Assert.DoesNotContain(EngineHost.Log, line => line.type == LogType.Exception);
 
         var zoom = GameObject.Find("FuseBoxZoom").GetComponent<Zoom>();
         PlayThrough.TapObject("FuseBoxZoom");

@@ -149,5 +149,7 @@ public class RuleTests
         probes.Apply();
         Assert.Equal(0.5f, LightmapSettings.lightProbes.bakedProbes[1][2, 8]);
         Assert.Equal(0f, LightmapSettings.lightProbes.bakedProbes[0][2, 8]);
+        LightmapSettings.lightProbes = null;
+        probes.Apply();
     }
 }
