@@ -348,7 +348,7 @@ public class GenericSounds : MonoBehaviour
         {
             source.pitch = 1.0f;
         }
-        m_lastClipPlayTimer /= source.pitch;
+        m_lastClipPlayTimer /= Mathf.Abs(source.pitch);
         source.rolloffMode = AudioRolloffMode.Linear;
         source.maxDistance = AudioClipList[m_currentSequenceIndex].RolloffDistance;
         if(source.maxDistance == 0.0f)
