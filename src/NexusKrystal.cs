@@ -165,6 +165,8 @@ public class NexusKrystal : MonoBehaviour
         // completion.
         if (CurrentState == NexusKrystalState.ReadyToCleanse)
         {
+            NexusAnimator.SetTrigger("Assemble" + packageNumber.ToString());
+
             switch (packageNumber)
             {
                 case 1:
