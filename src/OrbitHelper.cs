@@ -128,11 +128,12 @@ public class OrbitHelper
 			{
 				// Eases toward the orbit position at a rate of 5 per second instead of jumping.
 				// The look-at needs CameraLookObject to be set.
-				camTransform.position = Vector3.Lerp(camTransform.position - p.ContentFrame.transform.TransformVector ( Vector3.up * p.m_HeightOffset ), p.ContentFrame.transform.TransformPoint(dirToEye * p.m_Dist  ), Time.deltaTime * 5.0f);
+				Vector3 heightOffset = p.ContentFrame.transform.TransformVector ( Vector3.up * p.m_HeightOffset );
+				camTransform.position = Vector3.Lerp(camTransform.position - heightOffset, p.ContentFrame.transform.TransformPoint(dirToEye * p.m_Dist  ), Time.deltaTime * 5.0f);
 				camTransform.rotation = Quaternion.LookRotation(p.CameraLookObject.transform.position - camTransform.position, Vector3.up);
 				// The height offset is added after the look rotation, so it shifts the camera
 				// without tilting it; it is taken off again before the next ease.
-				camTransform.position += p.ContentFrame.transform.TransformVector ( Vector3.up * p.m_HeightOffset );
+				camTransform.position += heightOffset;
 			}
 			else
 			{
