@@ -40,7 +40,6 @@ static class World
     public static void Seconds(float seconds) => EngineHost.Frame(Mathf.CeilToInt(seconds / EngineHost.FrameTime));
 
     /// <summary>A camera two units in front of the origin, and the scene's pointer handler on a full-screen image.</summary>
-    /// <summary>A camera two units in front of the origin, and the scene's pointer handler on a full-screen image.</summary>
     public static ScenePointerHandler PointerScene()
     {
         var camera = Build.Camera("Camera");
