@@ -98,8 +98,6 @@ public class DebugDots : MonoBehaviour
         // Update hides the object on a frame with no dots; a new dot shows it again.
         gameObject.SetActive(true);
 
-        Vector3 camPos = Camera.main.transform.position;
-        Vector3 dir_center = (centerWorld - camPos).normalized;
         Vector3 up_face = Camera.main.transform.up;
         Vector3 right_face = Camera.main.transform.right;
 
@@ -108,29 +106,29 @@ public class DebugDots : MonoBehaviour
 
         // Corners follow camera right and up, so the quad faces the camera's orientation; its
         // width is sizeWorld times 1 along each axis.
-        m_pos[m_dotCount * 4 + 0] = centerWorld + (left_face + up_face) * sizeWorld * 0.5f;
-        m_pos[m_dotCount * 4 + 1] = centerWorld + (right_face + up_face) * sizeWorld * 0.5f;
-        m_pos[m_dotCount * 4 + 2] = centerWorld + (left_face + down_face) * sizeWorld * 0.5f;
-        m_pos[m_dotCount * 4 + 3] = centerWorld + (right_face + down_face) * sizeWorld * 0.5f;
+        m_pos[m_dotCount * VertexCountPerDot + 0] = centerWorld + (left_face + up_face) * sizeWorld * 0.5f;
+        m_pos[m_dotCount * VertexCountPerDot + 1] = centerWorld + (right_face + up_face) * sizeWorld * 0.5f;
+        m_pos[m_dotCount * VertexCountPerDot + 2] = centerWorld + (left_face + down_face) * sizeWorld * 0.5f;
+        m_pos[m_dotCount * VertexCountPerDot + 3] = centerWorld + (right_face + down_face) * sizeWorld * 0.5f;
 
-        m_color[m_dotCount * 4 + 0] = color;
-        m_color[m_dotCount * 4 + 1] = color;
-        m_color[m_dotCount * 4 + 2] = color;
-        m_color[m_dotCount * 4 + 3] = color;
+        m_color[m_dotCount * VertexCountPerDot + 0] = color;
+        m_color[m_dotCount * VertexCountPerDot + 1] = color;
+        m_color[m_dotCount * VertexCountPerDot + 2] = color;
+        m_color[m_dotCount * VertexCountPerDot + 3] = color;
 
-        m_uv[m_dotCount * 4 + 0] = new Vector2(0.0f, 0.0f);
-        m_uv[m_dotCount * 4 + 1] = new Vector2(1.0f, 0.0f);
-        m_uv[m_dotCount * 4 + 2] = new Vector2(0.0f, 1.0f);
-        m_uv[m_dotCount * 4 + 3] = new Vector2(1.0f, 1.0f);
+        m_uv[m_dotCount * VertexCountPerDot + 0] = new Vector2(0.0f, 0.0f);
+        m_uv[m_dotCount * VertexCountPerDot + 1] = new Vector2(1.0f, 0.0f);
+        m_uv[m_dotCount * VertexCountPerDot + 2] = new Vector2(0.0f, 1.0f);
+        m_uv[m_dotCount * VertexCountPerDot + 3] = new Vector2(1.0f, 1.0f);
 
         // Two triangles per quad, 0-1-2 and 1-3-2, clockwise as the camera sees them, over the
         // four corners added above.
-        m_index[m_dotCount * 6 + 0] = m_dotCount * 4;
-        m_index[m_dotCount * 6 + 1] = m_dotCount * 4 + 1;
-        m_index[m_dotCount * 6 + 2] = m_dotCount * 4 + 2;
-        m_index[m_dotCount * 6 + 3] = m_dotCount * 4 + 1;
-        m_index[m_dotCount * 6 + 4] = m_dotCount * 4 + 3;
-        m_index[m_dotCount * 6 + 5] = m_dotCount * 4 + 2;
+        m_index[m_dotCount * IndexCountPerDot + 0] = m_dotCount * VertexCountPerDot;
+        m_index[m_dotCount * IndexCountPerDot + 1] = m_dotCount * VertexCountPerDot + 1;
+        m_index[m_dotCount * IndexCountPerDot + 2] = m_dotCount * VertexCountPerDot + 2;
+        m_index[m_dotCount * IndexCountPerDot + 3] = m_dotCount * VertexCountPerDot + 1;
+        m_index[m_dotCount * IndexCountPerDot + 4] = m_dotCount * VertexCountPerDot + 3;
+        m_index[m_dotCount * IndexCountPerDot + 5] = m_dotCount * VertexCountPerDot + 2;
 
         m_dotCount += 1;
     }
@@ -176,10 +174,10 @@ public class DebugDots : MonoBehaviour
         meshRenderer.material.renderQueue = 4000;
 
         // Buffers are sized once from MaxDotCount; changing it later has no effect.
-        m_pos = new Vector3[MaxDotCount * 4];
-        m_color = new Color[MaxDotCount * 4];
-        m_uv = new Vector2[MaxDotCount * 4];
-        m_index = new int[MaxDotCount * 6];
+        m_pos = new Vector3[MaxDotCount * VertexCountPerDot];
+        m_color = new Color[MaxDotCount * VertexCountPerDot];
+        m_uv = new Vector2[MaxDotCount * VertexCountPerDot];
+        m_index = new int[MaxDotCount * IndexCountPerDot];
         mesh = new Mesh();
 
         mesh.MarkDynamic();
@@ -195,10 +193,10 @@ public class DebugDots : MonoBehaviour
 
         // Only the indices for this frame's dots are uploaded; vertices left over from earlier
         // frames are not referenced.
-        int IndexCount = m_dotCount * 6;
-        int[] indices = new int[IndexCount];
+        int indexCount = m_dotCount * IndexCountPerDot;
+        int[] indices = new int[indexCount];
 
-        System.Array.Copy(m_index, 0, indices, 0, IndexCount);
+        System.Array.Copy(m_index, 0, indices, 0, indexCount);
 
         mesh.Clear();
         mesh.vertices = m_pos;

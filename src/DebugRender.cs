@@ -42,7 +42,6 @@ public class DebugRender : MonoBehaviour
 	public static float PixelSizeInWorld(Vector3 posWorld, float sizeScreenPx)
 	{
 		var posScreen = Camera.main.WorldToScreenPoint(posWorld);
-		var distToCamera = (posWorld - Camera.main.transform.position).magnitude;
 
 		var px = posScreen + new Vector3(sizeScreenPx, 0f, 0f);
 		var py = posScreen + new Vector3(0f, sizeScreenPx, 0f);
@@ -247,8 +246,8 @@ public class DebugRender : MonoBehaviour
 	{
 		// Checks the call stack text to tell whether this runs inside OnDrawGizmos, where only
 		// Gizmos can draw.
-		var inOnPreRender = System.Environment.StackTrace.Contains("OnDrawGizmos");
-		if (inOnPreRender)
+		var inOnDrawGizmos = System.Environment.StackTrace.Contains("OnDrawGizmos");
+		if (inOnDrawGizmos)
 		{
 			Gizmos.color = color;
 			Gizmos.DrawLine(from, to);
@@ -317,9 +316,8 @@ public class DebugRender : MonoBehaviour
 			var nextList = new List<PersistantLine>();
 			if (m_persistantLines != null)
 			{
-				foreach (var item in m_persistantLines)
+				foreach (var l in m_persistantLines)
 				{
-					var l = item;
 					if (l.endTime < Time.time)
 					{
 						continue;
@@ -345,16 +343,11 @@ public class DebugRender : MonoBehaviour
 			gameObject.SetActive(false);
 		}
 
-		const int indexCount = 6;
 		// Only the indices of this frame's lines are submitted. Stale vertices stay in the buffer
 		// but no triangle uses them.
-		var indexCnt = m_lineCount * indexCount;
-		var optIndex = new int[indexCnt];
-
-		{
-			var copyLen = indexCnt;
-			System.Array.Copy(m_index, 0, optIndex, 0, copyLen);
-		}
+		var indexCount = m_lineCount * IndexCountPerLine;
+		var optIndex = new int[indexCount];
+		System.Array.Copy(m_index, 0, optIndex, 0, indexCount);
 
 		mesh.Clear();
 		mesh.vertices = m_pos;

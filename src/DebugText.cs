@@ -32,7 +32,6 @@ public class DebugText : MonoBehaviour
 			go = GameObject.Instantiate(m_instance.TemplateText, center, Quaternion.identity, m_instance.transform);
 			go.SetActive(true);
 			go.name = id;
-			t = go.transform;
 		}
 		var tm = go.GetComponent<TextMesh>();
 
