@@ -38,7 +38,7 @@ public class Breakable : Interactable
         for (int i = 0; i < DebrisOnBreak; i++)
         {
             int randomNum = Random.Range(0, DebrisObjects.Count);
-            var Obj = Instantiate(DebrisObjects[randomNum], transform) as GameObject;
+            var Obj = Instantiate(DebrisObjects[randomNum], transform);
             var rb = Obj.GetComponent<Rigidbody>();
             rb.isKinematic = true;
             var rend = Obj.GetComponent<Renderer>();
@@ -86,7 +86,7 @@ public class Breakable : Interactable
         
             // Debris lives 3 or 4 seconds, before the parent is destroyed at 5 seconds along with
             // any remaining children.
-            Destroy(obj, (float)Random.Range(3, 5));
+            Destroy(obj, Random.Range(3, 5));
         }
 
         this.enabled = false;

@@ -127,7 +127,7 @@ public class DistHist {
                 // s(-1)  = (true!) 0
                 // s( 1)  = (true!) 0
 
-                float x = (hs > 0) ? (float)j / (float)hs : 0f; // x is [-1,1]
+                float x = (hs > 0) ? (float)j / hs : 0f; // x is [-1,1]
 
                 float s;
                 s = 1f - Mathf.Abs(x);

@@ -371,7 +371,7 @@ public class InteractablePhys : Interactable
 
         // With an external measure point the mover and measure point swap roles, so the snap force
         // has to point the other way.
-        bool m_inverted = m_hasExternalMeasurePoint;
+        bool inverted = m_hasExternalMeasurePoint;
 
         Vector3 projectedMeasurePoint = Project( MeasurePoint.transform.position - transform.position );
         Vector3 measurePointPos = transform.position + projectedMeasurePoint;
@@ -403,7 +403,7 @@ public class InteractablePhys : Interactable
 
                 ptDiff = valuePointPos - measurePointPos;
             }
-            if ( m_inverted )
+            if ( inverted )
                 ptDiff = -ptDiff;
             float dist = ptDiff.magnitude;
             if ( dist > SnapDistMax )

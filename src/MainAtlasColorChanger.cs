@@ -28,8 +28,7 @@ public class MainAtlasColorChanger : MonoBehaviour
     public void SetActiveColor(int listIndex)
     {
         // The index must be within the Renderers list.
-        var i = listIndex;
-        var rend = Renderers[i];
+        var rend = Renderers[listIndex];
         m_atlasMatInstance = GetAtlasMat(rend);
         m_atlasMatInstance.SetColor("_EmissiveColor", ActiveColor);
     }

@@ -34,11 +34,11 @@ public class RotateTowardsReference : MonoBehaviour
             {
                 MovementSettings();
 
-                var rotationDirection = Quaternion.LookRotation((CurrentRotTransform.position - Target.position).normalized, Vector3.up);
-                Target.rotation = Quaternion.RotateTowards(Target.rotation, rotationDirection, Time.deltaTime * RotationSpeed);
+                var targetRotation = Quaternion.LookRotation((CurrentRotTransform.position - Target.position).normalized, Vector3.up);
+                Target.rotation = Quaternion.RotateTowards(Target.rotation, targetRotation, Time.deltaTime * RotationSpeed);
                 m_oldRot = m_newRot;
 
-                if (RemoveTransformObjectWhenThere == true && Target.rotation == rotationDirection)
+                if (RemoveTransformObjectWhenThere == true && Target.rotation == targetRotation)
                 {
                     // Settings run once more at rest, so the spin stops before the reference goes.
                     m_oldRot = Target.rotation;
@@ -72,14 +72,14 @@ public class RotateTowardsReference : MonoBehaviour
         m_newPos = Target.position;
         m_newRot = Target.rotation;
 
-        bool isNotMovingRotation = false;
+        bool isNotMoving = false;
         if ((CurrentPosTransform && m_oldPos == m_newPos) ||
             (CurrentRotTransform && m_oldRot == m_newRot))
         {
-             isNotMovingRotation = true;
+             isNotMoving = true;
         }
 
-        if (isNotMovingRotation == true)
+        if (isNotMoving == true)
         {
             if (SpinAudio)
                 SpinAudio.StopSequence();
