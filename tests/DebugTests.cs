@@ -7,7 +7,7 @@ using static Build;
 public class DebugTests
 {
     [Fact]
-    public void J24_FrameRateAndLogLinesShowOnScreenAndTheCheatFinishesAPowerFinish()
+    public void FrameRateAndLogLinesShowOnScreenAndTheCheatFinishesAPowerFinish()
     {
         World.Start();
         Text fps = null, log = null;

@@ -9,7 +9,7 @@ public class MotionTests
         Assert.True(Vector3.Distance(expected, actual) < tolerance, $"expected {expected}, got {actual}");
 
     [Fact]
-    public void J23_ObjectsMoveSpinFollowAndFaceAsSet()
+    public void ObjectsMoveSpinFollowAndFaceAsSet()
     {
         World.Start();
         SimplePosition door = null;

@@ -7,7 +7,7 @@ using static Build;
 public class PointerTests
 {
     [Fact]
-    public void J7_APressReachesTheInteractableAndADragOnNothingTurnsTheCamera()
+    public void APressReachesTheInteractableAndADragOnNothingTurnsTheCamera()
     {
         World.Start();
         InteractableTap tap = null;
