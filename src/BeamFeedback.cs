@@ -50,63 +50,63 @@ public class BeamFeedback : MonoBehaviour
     {
         // There is one entry per hit object, reused while that object keeps being hit. The effect
         // moves to the latest point, then the flag is cleared to wait for the next report.
-        foreach (ImpactSettings Hits in ReflectorHits)
+        foreach (ImpactSettings hit in ReflectorHits)
         {
-            if (Hits.IsHitting)
+            if (hit.IsHitting)
             {
-                Hits.BeamImpactEffect.GetComponent<GenericSounds>().PlaySequence();
-                Hits.BeamImpactEffect.transform.position = Hits.HitPos;
-                Hits.BeamImpactEffect.transform.rotation = Quaternion.LookRotation(Hits.HitNormal);
-                Hits.IsHitting=false;
+                hit.BeamImpactEffect.GetComponent<GenericSounds>().PlaySequence();
+                hit.BeamImpactEffect.transform.position = hit.HitPos;
+                hit.BeamImpactEffect.transform.rotation = Quaternion.LookRotation(hit.HitNormal);
+                hit.IsHitting=false;
             }
-            else if (Hits.BeamImpactEffect.GetComponent<ParticleSystem>().isPlaying)
+            else if (hit.BeamImpactEffect.GetComponent<ParticleSystem>().isPlaying)
             {
                 // Reached when no hit was reported since the last Update and the particles still
                 // play. Impact entries are kept for reuse, not destroyed.
-                Hits.BeamImpactEffect.GetComponent<GenericSounds>().StopSequence();
-                Hits.BeamImpactEffect.GetComponent<ParticleSystem>().Stop();
+                hit.BeamImpactEffect.GetComponent<GenericSounds>().StopSequence();
+                hit.BeamImpactEffect.GetComponent<ParticleSystem>().Stop();
             }
         }
 
-        foreach (ImpactSettings Hits in BlockHits)
+        foreach (ImpactSettings hit in BlockHits)
         {
-            if (Hits.IsHitting)
+            if (hit.IsHitting)
             {
-                Hits.BeamImpactEffect.GetComponent<GenericSounds>().PlaySequence();
-                Hits.BeamImpactEffect.transform.position = Hits.HitPos;
-                Hits.BeamImpactEffect.transform.rotation = Quaternion.LookRotation(Hits.HitNormal);
-                Hits.IsHitting = false;
+                hit.BeamImpactEffect.GetComponent<GenericSounds>().PlaySequence();
+                hit.BeamImpactEffect.transform.position = hit.HitPos;
+                hit.BeamImpactEffect.transform.rotation = Quaternion.LookRotation(hit.HitNormal);
+                hit.IsHitting = false;
             }
-            else if (Hits.BeamImpactEffect.GetComponent<ParticleSystem>().isPlaying)
+            else if (hit.BeamImpactEffect.GetComponent<ParticleSystem>().isPlaying)
             {
-                Hits.BeamImpactEffect.GetComponent<GenericSounds>().StopSequence();
-                Hits.BeamImpactEffect.GetComponent<ParticleSystem>().Stop();
+                hit.BeamImpactEffect.GetComponent<GenericSounds>().StopSequence();
+                hit.BeamImpactEffect.GetComponent<ParticleSystem>().Stop();
             }
         }
 
         // Unlike impacts, a beam that was not reported again is destroyed and its entry removed.
-        foreach (BeamSettings Hits in BeamLines)
+        foreach (BeamSettings beam in BeamLines)
         {
-            LineRenderer LineEffect = Hits.LineRend;
+            LineRenderer lineEffect = beam.LineRend;
 
-            if (Hits.IsHitting)
+            if (beam.IsHitting)
             {
-                LineEffect.startWidth = 0.015f;
-                LineEffect.endWidth = 0.015f;
+                lineEffect.startWidth = 0.015f;
+                lineEffect.endWidth = 0.015f;
 
-                Hits.IsHitting = false;
+                beam.IsHitting = false;
 
                 BeamLineGenericSound.PlaySequence();
-                LineEffect.SetPosition(0, Hits.StartPos);
-                LineEffect.SetPosition(1, Hits.HitPos);
+                lineEffect.SetPosition(0, beam.StartPos);
+                lineEffect.SetPosition(1, beam.HitPos);
             }
             else
             {
-                LineEffect.startWidth = 0f;
-                LineEffect.endWidth = 0f;
+                lineEffect.startWidth = 0f;
+                lineEffect.endWidth = 0f;
 
-                Destroy(Hits.LineRend.gameObject);
-                BeamLines.Remove(Hits);
+                Destroy(beam.LineRend.gameObject);
+                BeamLines.Remove(beam);
 
                 // The shared beam sound stops only once no beam line remains.
                 if(BeamLines.Count==0)
@@ -123,18 +123,18 @@ public class BeamFeedback : MonoBehaviour
 
     public void CreateReflectorFeedback(GameObject hitObject, Vector3 hitPos, Vector3 hitNormal)
     {
-        foreach (ImpactSettings Hits in ReflectorHits)
+        foreach (ImpactSettings hit in ReflectorHits)
         {
-            if (hitObject == Hits.HitObject)
+            if (hitObject == hit.HitObject)
             {
-                if (!Hits.BeamImpactEffect.GetComponent<ParticleSystem>().isPlaying)
+                if (!hit.BeamImpactEffect.GetComponent<ParticleSystem>().isPlaying)
                 {
-                    Hits.BeamImpactEffect.GetComponent<ParticleSystem>().Play();
+                    hit.BeamImpactEffect.GetComponent<ParticleSystem>().Play();
                 }
 
-                Hits.HitPos = hitPos;
-                Hits.HitNormal = hitNormal;
-                Hits.IsHitting = true;
+                hit.HitPos = hitPos;
+                hit.HitNormal = hitNormal;
+                hit.IsHitting = true;
 
                 return;
             }
@@ -159,18 +159,18 @@ public class BeamFeedback : MonoBehaviour
     /// </summary>
     public void CreateBlockFeedback(GameObject hitObject, Vector3 hitPos, Vector3 hitNormal)
     {
-        foreach (ImpactSettings Hits in BlockHits)
+        foreach (ImpactSettings hit in BlockHits)
         {
-            if (hitObject == Hits.HitObject)
+            if (hitObject == hit.HitObject)
             {
-                if (!Hits.BeamImpactEffect.GetComponent<ParticleSystem>().isPlaying)
+                if (!hit.BeamImpactEffect.GetComponent<ParticleSystem>().isPlaying)
                 {
-                    Hits.BeamImpactEffect.GetComponent<ParticleSystem>().Play();
+                    hit.BeamImpactEffect.GetComponent<ParticleSystem>().Play();
                 }
 
-                Hits.HitPos = hitPos;
-                Hits.HitNormal = hitNormal;
-                Hits.IsHitting = true;
+                hit.HitPos = hitPos;
+                hit.HitNormal = hitNormal;
+                hit.IsHitting = true;
 
                 return;
             }
@@ -189,13 +189,13 @@ public class BeamFeedback : MonoBehaviour
 
     public void CreateBeamFeedback(Vector3 startPos, GameObject hitObject, Vector3 hitPos)
     {
-        foreach (BeamSettings Hits in BeamLines)
+        foreach (BeamSettings beam in BeamLines)
         {
-            if (hitObject == Hits.HitObject)
+            if (hitObject == beam.HitObject)
             {
-                Hits.StartPos = startPos;
-                Hits.HitPos = hitPos;
-                Hits.IsHitting = true;
+                beam.StartPos = startPos;
+                beam.HitPos = hitPos;
+                beam.IsHitting = true;
 
                 return;
             }

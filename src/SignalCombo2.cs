@@ -164,10 +164,10 @@ public class SignalCombo2 : SignalSourceBase
 
 		if (RemoveChildInteractionsOnComplete)
 		{
-			Interactable[] childint = GetComponentsInChildren<Interactable> ();
-			foreach (Interactable intobj in childint)
+			Interactable[] childInteractables = GetComponentsInChildren<Interactable> ();
+			foreach (Interactable interactable in childInteractables)
 			{
-				intobj.enabled = false;
+				interactable.enabled = false;
 			}
 		}
 

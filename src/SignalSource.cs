@@ -23,22 +23,22 @@ public class SignalSource : ISignalSource
 	/// </summary>
 	public static explicit operator SignalSource(GameObject go) 
 	{
-		SignalSourceBase ssb = go.GetComponent<SignalSourceBase>();
-		if (ssb)
+		SignalSourceBase sourceBase = go.GetComponent<SignalSourceBase>();
+		if (sourceBase)
 		{
-			return (SignalSource) ssb;
+			return (SignalSource) sourceBase;
 		}
 
-		InteractablePhys ip = go.GetComponent<InteractablePhys>();
-		if (ip)
+		InteractablePhys phys = go.GetComponent<InteractablePhys>();
+		if (phys)
 		{
-			return (SignalSource) ip;
+			return (SignalSource) phys;
 		}
 
-		Fragment fg = go.GetComponent<Fragment>();
-		if (fg)
+		Fragment fragment = go.GetComponent<Fragment>();
+		if (fragment)
 		{
-			return (SignalSource) fg;
+			return (SignalSource) fragment;
 		}
 		return null;
 	}

@@ -12,9 +12,9 @@ public class SignalSourceBase : MonoBehaviour {
 
 	public SignalSource m_SignalSource;
 
-	public static explicit operator SignalSource(SignalSourceBase ssbase) 
+	public static explicit operator SignalSource(SignalSourceBase sourceBase) 
 	{
-		return ssbase.m_SignalSource;
+		return sourceBase.m_SignalSource;
 	}
 
 	public float Value

@@ -45,31 +45,28 @@ public class SolderFeedback : MonoBehaviour
 	{
 		if(ActiveSolderEffect)
 		{
-			// 0) Number of nodes, including where we currently are
-			int numNodes = m_powerCanvas.m_nodeHistory.Count + 1;
-
 			// 1) Null everything out
             LinePositions = new Vector3[m_powerCanvas.m_nodeHistory.Count + 2];
 
 			// 2) EVERYTHING UP 
 		    ActiveSolderEffect.GetComponent<LineRenderer>().positionCount = LinePositions.Length;
 
-            Vector3 fnUp = m_firstNode.transform.up * m_offsetDist;
+            Vector3 firstNodeUp = m_firstNode.transform.up * m_offsetDist;
             // Each point is lifted by m_offsetDist along the node's up axis so the line sits just
             // off the panel.
-            LinePositions[0] = m_firstNode.transform.position + fnUp;
+            LinePositions[0] = m_firstNode.transform.position + firstNodeUp;
 
 			if(m_powerCanvas.m_nodeHistory.Count > 0)
             {
 			    for(int i = 0; i < m_powerCanvas.m_nodeHistory.Count; ++i)
 			    {
 				    // a) Need the direction to the other node from our current node
-                    Vector3 hisUp = m_powerCanvas.m_nodeHistory[i].transform.up * m_offsetDist;
+                    Vector3 historyNodeUp = m_powerCanvas.m_nodeHistory[i].transform.up * m_offsetDist;
                     // b) Move it from our position by this direction (makes it off the panel)
                     Vector3 p = m_powerCanvas.m_nodeHistory[i].transform.position;
 				    // History entries fill from index 0, so the first history node overwrites the
 				    // first-node point written above.
-				    LinePositions[(i)] = p + hisUp;
+				    LinePositions[(i)] = p + historyNodeUp;
 			    }
             }
 
@@ -179,8 +176,8 @@ public class SolderFeedback : MonoBehaviour
 
 		// Loaded from Resources; the asset must exist at this path or Instantiate fails on the
 		// null reference.
-		ParticleSystem spe = Resources.Load<ParticleSystem>("Effects/SolderEffectNew");
-		ActiveSolderEffect = (GameObject)GameObject.Instantiate (spe.gameObject, m_powerCanvas.m_node.transform.position, Quaternion.Euler(Vector3.zero), m_powerCanvas.transform);
+		ParticleSystem solderEffectPrefab = Resources.Load<ParticleSystem>("Effects/SolderEffectNew");
+		ActiveSolderEffect = GameObject.Instantiate (solderEffectPrefab.gameObject, m_powerCanvas.m_node.transform.position, Quaternion.Euler(Vector3.zero), m_powerCanvas.transform);
 		ActiveSolderEffect.transform.localEulerAngles = Vector3.zero;
 
 		m_firstNode = m_powerCanvas.m_node;
