@@ -77,7 +77,7 @@ public class NumberCodeReader : MonoBehaviour
 
         // Only presses of 0 to 9 add one character each, so four presses reach the length check.
         CurrentCode += pressedNumber.ToString();
-        CurrentCodeDisplay.text = CurrentCode.ToString();
+        CurrentCodeDisplay.text = CurrentCode;
 
         //If the code has 4 digits, 
         if (CurrentCode.Length == 4)

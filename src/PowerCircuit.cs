@@ -66,8 +66,7 @@ public class PowerCircuit
 		float c0 = ((i + 1) >> 0) & 1;
 		float c1 = ((i + 1) >> 1) & 1;
 		float c2 = ((i + 1) >> 2) & 1;
-		Color dc = new Color(c0, c1, c2, 1f);
-		m_debugColor = dc;
+		m_debugColor = new Color(c0, c1, c2, 1f);
 		foreach (PowerNode node in m_nodes)
 		{
 			node.m_Debug_Circuit = i;

@@ -328,7 +328,7 @@ public class PowerNode : MonoBehaviour
 
     private void ScanForTouchingNodes()
     {
-        m_scanLayers = (LayerMask) (1 << gameObject.layer);
+        m_scanLayers = 1 << gameObject.layer;
 
         int numHit = Physics.OverlapSphereNonAlloc(transform.position, m_scanRadius, s_hitColliders, m_scanLayers);
 

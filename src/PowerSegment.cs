@@ -93,7 +93,7 @@ public class PowerSegment : MonoBehaviour
             RaycastHit hit;
             // Casts along six axes from the center and both ends; the nearest surface normal
             // becomes up. With no hit, up is kept.
-            if (Physics.Raycast(transform.position - axis.normalized * 0.0f, axis.normalized, out hit, m_system.AutoSnapDist + 0, (int) m_system.AutoSnapLayers))
+            if (Physics.Raycast(transform.position - axis.normalized * 0.0f, axis.normalized, out hit, m_system.AutoSnapDist + 0, m_system.AutoSnapLayers))
             {
                 if(hit.distance < minDist)
                 {
@@ -102,7 +102,7 @@ public class PowerSegment : MonoBehaviour
                     bestHit = true;
                 }
             }
-            if (Physics.Raycast(EndPointA - axis.normalized * 0.01f, axis.normalized, out hit, m_system.AutoSnapDist + 0.01f, (int) m_system.AutoSnapLayers))
+            if (Physics.Raycast(EndPointA - axis.normalized * 0.01f, axis.normalized, out hit, m_system.AutoSnapDist + 0.01f, m_system.AutoSnapLayers))
             {
                 if(hit.distance < minDist)
                 {
@@ -111,7 +111,7 @@ public class PowerSegment : MonoBehaviour
                     bestHit = true;
                 }
             }
-            if (Physics.Raycast(EndPointB - axis.normalized * 0.01f, axis.normalized, out hit, m_system.AutoSnapDist + 0.01f, (int) m_system.AutoSnapLayers))
+            if (Physics.Raycast(EndPointB - axis.normalized * 0.01f, axis.normalized, out hit, m_system.AutoSnapDist + 0.01f, m_system.AutoSnapLayers))
             {
                 if(hit.distance < minDist)
                 {
