@@ -25,7 +25,7 @@ public class LockTests
     }
 
     [Fact]
-    public void J11_TheRightFourDigitsOpenTheLockAndAWrongCodeResets()
+    public void TheRightFourDigitsOpenTheLockAndAWrongCodeResets()
     {
         World.Start();
         NumberCodeReader keypad = null;

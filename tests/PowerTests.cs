@@ -34,12 +34,12 @@ public class PowerTests
         camera.transform.position = new Vector3(0, 0.5f, -1.1f);
         camera.transform.LookAt(new Vector3(0, -0.2f, 0));
         Go("EventSystem").Add<EventSystem>();
-        var pointer = Ui<Image>("Pointer", Canvas("Canvas"), Vector2.zero, Vector2.zero).gameObject.Add<ScenePointerHandler>();
+        Ui<Image>("Pointer", Canvas("Canvas"), Vector2.zero, Vector2.zero).gameObject.Add<ScenePointerHandler>();
         return GameScenes.PowerPuzzle(null, new Vector3(0, -0.2f, 0), Resources.Load<Puzzle>("Puzzles/Level1_Power"));
     }
 
     [Fact]
-    public void J8_DrawingThePathCarriesPowerToTheFinishWhichChargesFiresAndSignals()
+    public void DrawingThePathCarriesPowerToTheFinishWhichChargesFiresAndSignals()
     {
         World.Start();
         PowerSystem system = null;
@@ -121,7 +121,7 @@ public class PowerTests
     }
 
     [Fact]
-    public void J9_APoweredBeamReflectsOffAReflectorAndChargesTheFinishItHits()
+    public void APoweredBeamReflectsOffAReflectorAndChargesTheFinishItHits()
     {
         World.Start();
         PowerBeam beam = null;

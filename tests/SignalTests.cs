@@ -6,7 +6,7 @@ using Xunit;
 public class SignalTests
 {
     [Fact]
-    public void J10_SignalsCombineInvertAndFireEvents()
+    public void SignalsCombineInvertAndFireEvents()
     {
         World.Start();
         int fired = 0;
