@@ -84,8 +84,7 @@ public class GenericSounds : MonoBehaviour
         if(PhysicalSpeedAffectsVolume && m_rb)
         {
             var v1 = m_rb.velocity.magnitude * 10.0f;
-            var v2 = m_rb.angularVelocity.magnitude > v1? m_rb.angularVelocity.magnitude: v1;
-            velocity = v2;
+            velocity = m_rb.angularVelocity.magnitude > v1? m_rb.angularVelocity.magnitude: v1;
 
             foreach (AudioSourceSettings source in m_activeSources)
             {

@@ -496,7 +496,6 @@ namespace ZenbeZo.Audio
             
             _extendedSource.emitterState = EmitterStates.Stopped;
             _extendedSource.initFade = true;
-            fadeVolume = startVolume;
             _extendedSource.randVolumeMax = _audioSource.LinearVolumeToDecibel(startVolume);
 
             /* Reset volume of AudioSource back to starting volume.
@@ -525,7 +524,6 @@ namespace ZenbeZo.Audio
             _audioSource.StopImmediate(_extendedSource);
             _extendedSource.emitterState = EmitterStates.Stopped;
             _extendedSource.initFade = true;
-            fadeVolume = startVolume;
             _extendedSource.randVolumeMax = _audioSource.LinearVolumeToDecibel(startVolume);
 
             /* Reset volume of AudioSource back to starting volume if Transition/PlayEffects extension methods are used.
@@ -543,7 +541,6 @@ namespace ZenbeZo.Audio
         
         public IEnumerator ScattererEmitterSpawner(AudioSource _audioSource, AntlerExtendedAudioSource _extendedSource, float spawnTimeMin, float spawnTimeMax, GameObject parent)
         {
-            float startingVolume = _audioSource.volume;
             bool canPlayCallBacks = false;
             // The loop ends once a fade-out sets the state to Stopping; a state of Stopped seen
             // after the wait mutes only the one-shot already queued.
@@ -557,7 +554,7 @@ namespace ZenbeZo.Audio
                 // Randomize spawn position within a circle around the parent object
                 if(_extendedSource.spawnDistance > 0)
                 {
-                    Vector3 newPos = parent.gameObject.transform.position;
+                    Vector3 newPos = parent.transform.position;
                     newPos.x = newPos.x + Random.Range(-_extendedSource.spawnDistance, _extendedSource.spawnDistance);
                     newPos.z = newPos.z + Random.Range(-_extendedSource.spawnDistance, _extendedSource.spawnDistance);
                     _audioSource.gameObject.transform.position = new Vector3(newPos.x, newPos.y, newPos.z);

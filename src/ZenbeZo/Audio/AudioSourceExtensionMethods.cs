@@ -102,8 +102,8 @@ namespace ZenbeZo.Audio
                 case AntlerExtendedAudioSource.TriggerBehaviours.Random:
                 // The int overload of Random.Range excludes the maximum, so every index is valid;
                 // an empty list still throws on the lookup.
-                int randoClip = UnityEngine.Random.Range(0, _ExtendedSource.audioClips.Count);
-                _audioSource.clip = _ExtendedSource.audioClips[randoClip];
+                int randomClip = UnityEngine.Random.Range(0, _ExtendedSource.audioClips.Count);
+                _audioSource.clip = _ExtendedSource.audioClips[randomClip];
                 
                 if (_audioSource.clip != null)
                 {
@@ -148,8 +148,6 @@ namespace ZenbeZo.Audio
                 break;
 
                 case AntlerExtendedAudioSource.TriggerBehaviours.Blend:
-                    GameObject parentBlend = _audioSource.gameObject;
-
                     if(!_audioSource.isPlaying)
                     {
                         //Plays every blend track that is not stopped
@@ -310,8 +308,7 @@ namespace ZenbeZo.Audio
 
         public static int GetEmitterSequenceIndex(this AudioSource _audioSource, AntlerExtendedAudioSource _ExtendedSource)
         {
-            int validatedIndex = _ExtendedSource.sequenceIndex;
-            return validatedIndex;
+            return _ExtendedSource.sequenceIndex;
         }
 
         /// <summary>
