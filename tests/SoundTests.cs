@@ -17,7 +17,7 @@ public class SoundTests
     });
 
     [Fact]
-    public void J21_ASequencePlaysItsClipsInTurnLoopsWhenAskedAndStops()
+    public void ASequencePlaysItsClipsInTurnLoopsWhenAskedAndStops()
     {
         World.Start();
         GenericSounds once = null, looped = null;
