@@ -33,8 +33,7 @@ public class ARPlacementHelper
 
     public Vector3[] RaycastFakeFeaturePoints(float distMax, int raycastCount)
     {
-        LayerMask mask = 1 << LayerMask.NameToLayer("Default");
-        mask = LayerMask.GetMask("Default");
+        LayerMask mask = LayerMask.GetMask("Default");
 
         // Seeding with 0 samples the same viewport points on every call. The saved state is
         // restored below so other users of Random keep their sequence.
@@ -50,7 +49,7 @@ public class ARPlacementHelper
             Vector2 rnd = new Vector2(Random.Range(0.0f, 1.0f), Random.Range(0.0f, 1.0f));
             RaycastHit rayHit;
 
-            if (Physics.Raycast(m_cam.ViewportPointToRay(rnd), out rayHit, distMax, (int)mask))
+            if (Physics.Raycast(m_cam.ViewportPointToRay(rnd), out rayHit, distMax, mask))
             {
                 featurePoints.Add(rayHit.point);
             }
@@ -75,7 +74,7 @@ public class ARPlacementHelper
         foreach (Vector3 point in featurePoints)
         {
             RaycastHit rayHit;
-            if (Physics.Raycast(point, -dir, out rayHit, distHist.DistMax, (int)mask))
+            if (Physics.Raycast(point, -dir, out rayHit, distHist.DistMax, mask))
             {
                 distHist.AddDistance(rayHit.distance, 1.0f);
             }

@@ -37,8 +37,5 @@ public class FakeMainScene : MonoBehaviour
         // below its centre.
         camera.transform.position = room.ContentFrame.transform.TransformPoint(new Vector3(0, .5f, -1.1f));
         camera.transform.LookAt(room.ContentFrame.transform.TransformPoint(new Vector3(0,-.2f,0)), Vector3.up);
-
-        var navigator = FindObjectOfType<LevelNavigator>();
-
     }
 }

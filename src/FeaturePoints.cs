@@ -83,7 +83,7 @@ public class FeaturePoints : MonoBehaviour {
 
             for (int i = 0; i < ps.Length; i++) {
                 ps[i].position = m_featurePoints[i];
-                ps[i].startColor = (Color)new Color(1f, 1f, 1f);
+                ps[i].startColor = new Color(1f, 1f, 1f);
                 // Size scales with SpaceTransfer so particles match the transformed space.
                 ps[i].startSize = particleSize * (SpaceTransfer != null ? SpaceTransfer.lossyScale.x : 1f);
             }

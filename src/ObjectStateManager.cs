@@ -178,7 +178,6 @@ public class ObjectStateManager : MonoBehaviour
         // leave time.
         if (CurState != null && CurState.obj.activeSelf)
         {
-            string myPath = BuildStatePath();
             CurState.leaveTime = Time.time;
             TransitionOut(CurState.obj);
         }
@@ -191,7 +190,6 @@ public class ObjectStateManager : MonoBehaviour
 
     void EnterState()
     {
-        var myPath = BuildStatePath();
         TransitionIn(CurState.obj);
     }
 

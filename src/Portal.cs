@@ -183,9 +183,7 @@ public class Portal : Interactable
         Nova.transform.localEulerAngles = Vector3.zero;
         Nova.GetComponent<Animator>().SetTrigger("Walk");
 
-        float dissolveValue = 0.0f;
-
-        dissolveValue = 1.0f;
+        float dissolveValue = 1.0f;
         // Falls by 0.01 each frame, about 100 frames from 1 to 0, so its length depends on frame
         // rate.
         while (dissolveValue > 0.0f)
@@ -210,9 +208,7 @@ public class Portal : Interactable
         Nova.transform.localEulerAngles = new Vector3(0f, 180f, 0f);
         Nova.GetComponent<Animator>().SetTrigger("Walk");
 
-        float dissolveValue = 0.0f;
-
-        dissolveValue = 1.0f;
+        float dissolveValue = 1.0f;
         // Briefly fades in to about 0.8 over some 20 frames, then dissolves back out to 1.
         while (dissolveValue > 0.8f)
         {
