@@ -23,8 +23,8 @@ public class ClickToContinue : MonoBehaviour
     {
         // Alpha moves one unit per second, so a full fade in or out takes one second.
         CurrentAlphaValue = Mathf.MoveTowards(CurrentAlphaValue, DesiredAlphaValue, Time.deltaTime);
-        Color Temp = new Color(SkipText.color.r, SkipText.color.g, SkipText.color.b, CurrentAlphaValue);
-        SkipText.color = Temp;
+        Color color = new Color(SkipText.color.r, SkipText.color.g, SkipText.color.b, CurrentAlphaValue);
+        SkipText.color = color;
     }
 
     /// <summary>

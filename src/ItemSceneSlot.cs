@@ -56,11 +56,11 @@ public class ItemSceneSlot : SignalSourceBase
         else
         {
             // Search for details
-            var items = GetComponentInChildren<ItemPuzzle>();
+            var item = GetComponentInChildren<ItemPuzzle>();
 
-            if ( this.CanAttachItem( items ) )
+            if ( this.CanAttachItem( item ) )
             {
-                AttachedItem = items;
+                AttachedItem = item;
                 ConfigureAttachedItem();
             }
         }

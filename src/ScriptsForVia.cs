@@ -137,14 +137,14 @@ public class SplineMesh : MonoBehaviour
         for (int p = 0; p < totalPointCount; p++)
         {
             // RING INDEX
-            int pl = p * stepCountPerP;
+            int ringStart = p * stepCountPerP;
             // Each ring has m_sideCount + 1 vertices. The last one repeats the first at 2π so it
             // can carry u = 1 while the first has u = 0, and the texture does not wrap back across
             // the last side.
             for (int stepq = 0; stepq <= m_sideCount; stepq++)
             {
                 // VERTEX INDEX
-                int step = pl + stepq;
+                int step = ringStart + stepq;
                 float rad = (2 * Mathf.PI) * ((float)stepq / m_sideCount);
                 Vector3 radvector = ((Mathf.Cos(rad) * normals[p]) + (Mathf.Sin(rad) * binormals[p]));
                 // m_thickness is the diameter; the ring radius is half of it.
@@ -598,13 +598,13 @@ public class PhotoCreator : MonoBehaviour
 
     ItemCollectable GetPhotoCollectable()
     {
-        foreach (CollectableData.CollectablesLevelSettings Level in m_collectableData.CollectableLevels)
+        foreach (CollectableData.CollectablesLevelSettings levelSettings in m_collectableData.CollectableLevels)
         {
-            for (int i = 0; i < Level.Photos.Count; i++)
+            for (int i = 0; i < levelSettings.Photos.Count; i++)
             {
-                if (!Level.Photos[i].Picked)
+                if (!levelSettings.Photos[i].Picked)
                 {
-                    return Level.Photos[i];
+                    return levelSettings.Photos[i];
                 }
             }
         }
@@ -653,17 +653,17 @@ public class UIButtonPressSettings : MonoBehaviour
 
         m_lastButton = buttonImage;
 
-        foreach (var changeSettingse in Buttons)
+        foreach (var changeSettings in Buttons)
         {
-            if (changeSettingse.ImageToColor == buttonImage)
+            if (changeSettings.ImageToColor == buttonImage)
             {
-                changeSettingse.ImageToColor.color = ActivateColor;
-                changeSettingse.CanvasToSort.sortingOrder = ActivateSortingOrder;
+                changeSettings.ImageToColor.color = ActivateColor;
+                changeSettings.CanvasToSort.sortingOrder = ActivateSortingOrder;
             }
             else
             {
-                changeSettingse.ImageToColor.color = DeActivateColor;
-                changeSettingse.CanvasToSort.sortingOrder = DeActivateSortingOrder;
+                changeSettings.ImageToColor.color = DeActivateColor;
+                changeSettings.CanvasToSort.sortingOrder = DeActivateSortingOrder;
             }
         }
     }
