@@ -25,7 +25,7 @@ public class AnalyticsParams : MonoBehaviour
 		IncludeOnce = 1,
 		IncludeAlways = 2,
 	}
-	public AnalyticsParams.Prio prio = AnalyticsParams.Prio.IncludeOnce;
+	public Prio prio = Prio.IncludeOnce;
 	public string EventID = "";
 	private int m_sendCount;
 
@@ -201,7 +201,7 @@ public class ARFeatureMeter : MonoBehaviour
 		{
 			// Float division: 30 of 60 points gives 0.5, and more points than the minimum exceed
 			// 1. A zero minimum gives infinity or NaN, not an exception.
-			float frac = (float)m_placement.FeaturePointCount / (float)m_placement.FeaturePointCountMin;
+			float frac = (float)m_placement.FeaturePointCount / m_placement.FeaturePointCountMin;
 			// Smoothing factor: at 60 fps about a sixth of the remaining gap closes per frame; a
 			// frame of 0.1 s or longer jumps straight to the target.
 			m_smoothFrac = Mathf.Lerp(m_smoothFrac, frac, Time.deltaTime / 0.1f);
@@ -255,7 +255,7 @@ public class ARToggle : MonoBehaviour
 	}
 	public ARSession m_ARFSession;
 	public Camera MainCamera;
-	public ARToggle.States m_state;
+	public States m_state;
 
 	public bool HasPlacedAREver
 	{
@@ -264,7 +264,7 @@ public class ARToggle : MonoBehaviour
 		set { PlayerPrefs.SetInt("HasPlacedAREver", value ? 1 : 0); }
 	}
 
-	public ARToggle.States State
+	public States State
 	{
 		get { return m_state; }
 		set
@@ -274,7 +274,7 @@ public class ARToggle : MonoBehaviour
 		}
 	}
 
-	private void AssertNotState(ARToggle.States expectedState, string function)
+	private void AssertNotState(States expectedState, string function)
 	{
 		if (State == expectedState)
 		{
@@ -282,7 +282,7 @@ public class ARToggle : MonoBehaviour
 		}
 	}
 
-	private void AssertState(ARToggle.States expectedState, string function)
+	private void AssertState(States expectedState, string function)
 	{
 		if (State != expectedState)
 		{
@@ -447,7 +447,7 @@ public class AnalyticsService : MonoBehaviour
 	public string CurrentStateHierarchy;
 	public static int CustomEventCount;
 
-	public void SendBuiltInEvent(AnalyticsService.BuiltInEvent e, string tag)
+	public void SendBuiltInEvent(BuiltInEvent e, string tag)
 	{
 		Dictionary<string, object> eventData = new Dictionary<string, object>();
 		eventData.Add("version", Application.version);
