@@ -82,7 +82,7 @@ public class ARTests
     }
 
     [Fact]
-    public void J20_WithoutADeviceTheFallbackShowsAndWithOnePlacingCountsPointsThenAnchors()
+    public void WithoutADeviceTheFallbackShowsAndWithOnePlacingCountsPointsThenAnchors()
     {
         World.Start();
         Scene s = null;

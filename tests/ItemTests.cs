@@ -9,7 +9,7 @@ public class ItemTests
     static ItemCollectable Collectable(string name) => Resources.Load<ItemCollectable>("Items/" + name);
 
     [Fact]
-    public void J12_APickedItemIsInspectedUsedOnItsSlotAndSavedPickedThenUsed()
+    public void APickedItemIsInspectedUsedOnItsSlotAndSavedPickedThenUsed()
     {
         PlayThrough.Launch(World.Start());
         PlayThrough.StartLevel();
@@ -75,7 +75,7 @@ public class ItemTests
     }
 
     [Fact]
-    public void J13_PickedCollectablesAreSavedLeaveTheSceneAndShowFromTheBag()
+    public void PickedCollectablesAreSavedLeaveTheSceneAndShowFromTheBag()
     {
         World.Start();
         ItemDataKrystal krystal = null;

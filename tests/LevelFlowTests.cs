@@ -7,7 +7,7 @@ public class LevelFlowTests
     static bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
 
     [Fact]
-    public void J4_StartingALevelPlaysTheComicLoadsItsScenesShowsTheStartRoomAndUnloadsTheMenu()
+    public void StartingALevelPlaysTheComicLoadsItsScenesShowsTheStartRoomAndUnloadsTheMenu()
     {
         PlayThrough.Launch(World.Start());
         var music = PlayThrough.Find<GlobalMusic>();
@@ -25,7 +25,7 @@ public class LevelFlowTests
     }
 
     [Fact]
-    public void J5_BackKeyInALevelReturnsToTheMenuAndInTheMenuQuits()
+    public void BackKeyInALevelReturnsToTheMenuAndInTheMenuQuits()
     {
         PlayThrough.Launch(World.Start());
         PlayThrough.StartLevel();

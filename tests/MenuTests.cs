@@ -19,7 +19,7 @@ public class MenuTests
     });
 
     [Fact]
-    public void J1_SplashStartsBlackFadesClearThenBlackAndLoadsTheMenu()
+    public void SplashStartsBlackFadesClearThenBlackAndLoadsTheMenu()
     {
         World.Start();
         SceneManager.LoadScene("Splash");
@@ -50,7 +50,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J2_TrailerPlaysOnceToItsEndAndIsSavedAsWatched()
+    public void TrailerPlaysOnceToItsEndAndIsSavedAsWatched()
     {
         string save = World.Start();
         TrailerController trailer = null;
@@ -79,7 +79,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J3_LevelsUnlockWhenFreeOrBoughtAndOpenAfterTheirPrerequisite()
+    public void LevelsUnlockWhenFreeOrBoughtAndOpenAfterTheirPrerequisite()
     {
         World.Start();
         LevelEnabler first = null, second = null;

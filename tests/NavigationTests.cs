@@ -5,7 +5,7 @@ using Xunit;
 public class NavigationTests
 {
     [Fact]
-    public void J6_PortalsMoveBetweenRoomsAndZoomsGoInAndOut()
+    public void PortalsMoveBetweenRoomsAndZoomsGoInAndOut()
     {
         PlayThrough.Launch(World.Start());
         PlayThrough.StartLevel();

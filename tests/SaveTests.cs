@@ -4,7 +4,7 @@ using Xunit;
 public class SaveTests
 {
     [Fact]
-    public void J14_PickedUsedSolvedAndCompletedComeBackAfterARestart()
+    public void PickedUsedSolvedAndCompletedComeBackAfterARestart()
     {
         string save = World.Start();
         var data = Resources.Load<CollectableData>("Items/CollectableData");

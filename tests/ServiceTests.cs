@@ -14,7 +14,7 @@ using static Build;
 public class ServiceTests
 {
     [Fact]
-    public void J15_FinishPortalsShowTheirScreenAndTheLevelIsSavedCompleted()
+    public void FinishPortalsShowTheirScreenAndTheLevelIsSavedCompleted()
     {
         World.Start();
         UIFinish finish = null;
@@ -56,7 +56,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void J16_AnUnpaidPurchaseLeavesTheChaptersLockedAndAPaidOneUnlocksThem()
+    public void AnUnpaidPurchaseLeavesTheChaptersLockedAndAPaidOneUnlocksThem()
     {
         World.Start();
         Purchaser purchaser = null;
@@ -112,7 +112,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void J17_AReviewIsAskedOnceAfterTheSecondAndOnceAfterTheFourthLevel()
+    public void AReviewIsAskedOnceAfterTheSecondAndOnceAfterTheFourthLevel()
     {
         string save = World.Start();
         UM_ReviewController.RequestCount = 0;
@@ -137,7 +137,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void J18_AReminderIsScheduledUntilTheAppIsOpenedFromIt()
+    public void AReminderIsScheduledUntilTheAppIsOpenedFromIt()
     {
         World.Start();
         UM_NotificationCenter.Client = new UM_NotificationsClient();
@@ -154,7 +154,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void J19_ButtonClicksAndRoomEntriesAreReportedWithTheirParameters()
+    public void ButtonClicksAndRoomEntriesAreReportedWithTheirParameters()
     {
         World.Start();
         AnalyticsEvent.Sent.Clear();

@@ -9,7 +9,7 @@ using static Build;
 public class UiTests
 {
     [Fact]
-    public void J22_MenuStatesGoForwardAndBackThroughTheirHistory()
+    public void MenuStatesGoForwardAndBackThroughTheirHistory()
     {
         World.Start();
         ObjectStateManager menu = null;
