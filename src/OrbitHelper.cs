@@ -108,7 +108,7 @@ public class OrbitHelper
 
 		p.m_PinchDist = m_stopPinchDist;
 		p.m_PinchDist += pinchDiff;
-		// Limited to -0.5..0. m_PinchDist is not read in the shown code.
+		// Limited to -0.5..0; the pointer handler adds it to the room or zoom distance.
 		p.m_PinchDist = Mathf.Clamp( p.m_PinchDist, -0.5f, 0.0f );
 		m_stopPinchDist = p.m_PinchDist;
 
