@@ -43,7 +43,7 @@ public class ItemDataKrystal : Item
     void Start()
     {
         base.Start();
-        // Loaded here but not read by the shown code.
+        // Loaded here but not read anywhere else.
         m_collectableData = Resources.Load<CollectableData>( "Items/CollectableData" );
         m_inventory = FindObjectOfType<InventoryBag>();
 
